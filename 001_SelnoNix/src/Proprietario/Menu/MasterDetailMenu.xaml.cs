@@ -1,0 +1,249 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Rg.Plugins.Popup.Extensions;
+using Rg.Plugins.Popup.Pages;
+using SelnoNix.Utility;
+using SelnoNix.Firebase;
+using SelnoNix.Oggetti;
+using SelnoNix.Proprietario.Eventi;
+using SelnoNix.Proprietario.Locali;
+using SelnoNix.Ricevuta;
+using SelnoNix.Messaggistica;
+using SelnoNix.Login;
+using SelnoNix.Popup;
+
+namespace SelnoNix.Proprietario.Menu
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MasterDetailMenu : MasterDetailPage
+    {
+        public MasterPage PageMaster;
+        public static OggettoProprietario Proprietario;
+		
+		public delegate void SelectedItemEventHandler(object source, EventArgs e);
+
+        public event SelectedItemEventHandler SelectedItem;
+        /// <summary>
+        /// Builds the menu shell; the owner passed in is also stored in the static Proprietario,
+        /// which later menu choices and the back button read.
+        /// </summary>
+        public MasterDetailMenu(OggettoProprietario UtenteProprietario)
+        {
+            InitializeComponent();
+            PageMaster = new MasterPage(UtenteProprietario);
+            Master = PageMaster;
+
+            NavigationPage.SetHasNavigationBar(this, false);
+            #region Menu Item Clicked
+            // Menu taps go through elemento_selezionato, which swaps Detail and then clears the
+            // selection so the same entry can be chosen again.
+            PageMaster.ListView.ItemSelected += elemento_selezionato;
+            Proprietario = UtenteProprietario;
+            // Raising SelectedItem runs the master page's voce_menu_selezionata; this is only done
+            // for "Messaggi".
+            this.SelectedItem += PageMaster.voce_menu_selezionata;
+            #endregion
+            Detail = new NavigationPage(new EventView(UtenteProprietario))
+            {
+                BarBackgroundColor = Color.FromHex("#FF7F00"),
+                BarTextColor = Color.White
+            };
+            // Tapping the master page image opens the profile, but only when an owner was given;
+            // with null the tap does nothing.
+            var tapGestureRecognizer = new TapGestureRecognizer();
+            tapGestureRecognizer.Tapped += (s, e) => {
+                if (UtenteProprietario != null)
+                {
+                    Detail = new NavigationPage(new Profilo(UtenteProprietario))
+                    {
+                        BarBackgroundColor = Color.FromHex("#FF7F00"),
+                        BarTextColor = Color.White
+                    };
+                    IsPresented = false;
+                }
+            };
+            PageMaster.img_from_xaml.GestureRecognizers.Add(tapGestureRecognizer);
+
+
+
+        }
+
+        /// <summary>
+        /// Back on venues, receipts or messages returns to events instead of leaving; back on
+        /// events asks before exiting. Type names are compared as strings, so renaming those pages
+        /// breaks this.
+        /// </summary>
+        protected override bool OnBackButtonPressed()
+        {
+            if (Detail is NavigationPage)
+            {
+                NavigationPage nav = (NavigationPage)Detail;
+                if (nav.CurrentPage.GetType().Name.Equals("LocaliView") || nav.CurrentPage.GetType().Name.Equals("ListaRicevuta") || nav.CurrentPage.GetType().Name.Equals("MessagesView"))
+                {
+                    Detail = new NavigationPage(new EventView(Proprietario))
+                    {
+                        BarBackgroundColor = Color.FromHex("#FF7F00"),
+                        BarTextColor = Color.White
+                    };
+                    return true;
+                }
+                else if (nav.CurrentPage.GetType().Name.Equals("EventView"))
+                {
+                    bool act = false;
+                    // The dialog is awaited on the main thread while true is returned at once, so
+                    // the system never handles this back press itself; exiting happens only
+                    // through IMenuService, and if no service is registered nothing happens.
+                    Device.BeginInvokeOnMainThread(async () => {
+                        if (act = await DisplayAlert("Sei sicuro di voler uscire da SelnoNix?", "", "Si", "Indietro"))
+                        {
+                            IMenuService service = DependencyService.Get<IMenuService>();
+                            if (service != null)
+                            {
+                                service.ExitApp();
+                            }
+                        }
+                    });
+                    return true;
+                }
+            }
+
+            return base.OnBackButtonPressed();
+        }
+        #region private methods
+
+        /// <summary>
+        /// Each entry is matched by its Title text, so titles in the master list must match these
+        /// cases exactly; an unknown title only closes the menu.
+        /// </summary>
+        private async void elemento_selezionato(object sender, SelectedItemChangedEventArgs e)
+        {
+            var item = e.SelectedItem as MasterPageItem;
+            if (item != null)
+            {
+                switch(item.Title)
+                {
+                    case "Ricevute":
+                        Detail = new NavigationPage(new ListaRicevuta(Proprietario))
+                        {
+                            BarBackgroundColor = Color.FromHex("#FF7F00"),
+                            BarTextColor = Color.White
+                        };
+                        break;
+                    case "Eventi":
+                        Detail = new NavigationPage(new EventView(Proprietario))
+                        {
+                            BarBackgroundColor = Color.FromHex("#FF7F00"),
+                            BarTextColor = Color.White
+                        };
+                        break;
+                    case "Locali":
+                        Detail = new NavigationPage(new LocaliView(Proprietario, 1))
+                        {
+                            BarBackgroundColor = Color.FromHex("#FF7F00"),
+                            BarTextColor = Color.White
+                        };
+                        break;
+                    case "Statistiche":
+                        Detail = new NavigationPage(new LocaliView(Proprietario, 2))
+                        {
+                            BarBackgroundColor = Color.FromHex("#FF7F00"),
+                            BarTextColor = Color.White
+                        };
+                        break;
+                    case "Messaggi":
+                        OnSelectedItem();
+                        Detail = new NavigationPage(new MessagesView(Proprietario))
+                        {
+                            BarBackgroundColor = Color.FromHex("#FF7F00"),
+                            BarTextColor = Color.White
+                        };
+                        break;
+                    case "Scanner":
+                        await gestisciAperturaScanner();
+                        break;
+                    case "Logout":
+                        // MainPage is placed under the current root before popping to root, so it
+                        // becomes the new root and the shell leaves the stack.
+                        Navigation.InsertPageBefore(new MainPage(), Navigation.NavigationStack[0]);
+                        await Navigation.PopToRootAsync();
+                        break;
+                }
+
+                PageMaster.ListView.SelectedItem = null;
+                IsPresented = false;
+
+            }
+        }
+
+        /// <summary>
+        /// Loads venues and events from the cache or from Firebase, keeps those not yet ended, and
+        /// opens the scanner chooser. Venues must be loaded first because the event query needs
+        /// them.
+        /// </summary>
+        private async Task gestisciAperturaScanner()
+        {
+            List<OggettoEvento> eventi_in_programma = null;
+            List<OggettoLocale> locali_proprietario = null;
+            if (Funzioni.isInMemoria(Funzioni.LOCALI_PROPRIETARIO))
+            {
+                locali_proprietario = Funzioni.caricaOggettoMemoria(Funzioni.LOCALI_PROPRIETARIO) as List<OggettoLocale>;
+            }
+            else
+            {
+                await Navigation.PushPopupAsync(new Loading_indicator());
+                // A loading popup is pushed for each missing list, so two may be open;
+                // PopAllPopupAsync below closes all of them.
+                var result = await FunzioniFirebase.getLocaliProprietario(Proprietario.ID);
+                var result2 = result.Values.ToList();
+                locali_proprietario = result2;
+                Funzioni.salvaOggettoMemoria(Funzioni.LOCALI_PROPRIETARIO, result2);
+            }
+            if (Funzioni.isInMemoria(Funzioni.EVENTI_PROPRIETARIO))
+            {
+                eventi_in_programma = Funzioni.caricaOggettoMemoria(Funzioni.EVENTI_PROPRIETARIO) as List<OggettoEvento>;
+            }
+            else
+            {
+                await Navigation.PushPopupAsync(new Loading_indicator());
+                List<OggettoEvento> risultato_query = await FunzioniFirebase.eventidaLocali(locali_proprietario);
+                eventi_in_programma = risultato_query;
+                Funzioni.salvaOggettoMemoria(Funzioni.EVENTI_PROPRIETARIO, risultato_query);
+            }
+            // The cut uses the server's time rather than the device clock; an event ending exactly
+            // at that value is kept.
+            long oggi = await FunzioniFirebase.getData();
+            eventi_in_programma = eventi_in_programma.Where(evento => evento.FineEvento >= oggi).ToList();
+            // The list order is reversed before it is shown.
+            eventi_in_programma.Reverse();
+            try
+            {
+                await Navigation.PopAllPopupAsync();
+                // With no upcoming events the owner is warned and the scanner is not opened.
+                if (eventi_in_programma.Count == 0)
+                {
+                    await DisplayAlert("Attenzione", "Non hai eventi in programma con nessun Locale.", "Ok");
+                    return;
+                }
+            }
+            catch (Exception)
+            {
+
+            }
+            await Navigation.PushPopupAsync(new SelezioneScanner(eventi_in_programma, locali_proprietario));
+        }
+
+        protected virtual void OnSelectedItem()
+        {
+            if (SelectedItem != null)
+            {
+                SelectedItem(this, EventArgs.Empty);
+            }
+        }
+
+        #endregion
+    }
+}

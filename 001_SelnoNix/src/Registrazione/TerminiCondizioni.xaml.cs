@@ -1,0 +1,58 @@
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Rg.Plugins.Popup.Extensions;
+
+namespace SelnoNix.Registrazione
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TerminiCondizioni : Rg.Plugins.Popup.Pages.PopupPage
+    {
+        Registrazione_page input;
+        string email, password;
+        
+        /// <summary>
+        /// Email and Password are held unchanged until the Accetta button is tapped.
+        /// </summary>
+        public TerminiCondizioni(Registrazione_page registrazione, string Email, string Password)
+        {
+            InitializeComponent();
+            settaIos();
+            input = registrazione;
+            email = Email;
+            password = Password;
+        }
+
+        /// <summary>
+        /// The page is popped before account creation and the loading indicator is pushed after it;
+        /// the pop is not awaited, so its animation may still run while credentials are generated.
+        /// </summary>
+        void TerminiAccettati(object sender, EventArgs e)
+        {
+            Navigation.PopPopupAsync(true);
+
+            input.generaCredenziali(email, password);
+
+            Navigation.PushPopupAsync(new Popup.Loading_indicator(), true);
+
+
+        }
+        void Indietro(object sender, EventArgs e)
+        {
+            Navigation.PopPopupAsync(true);
+        }
+        void settaIos()
+        {
+            // Compensates on iOS for the XAML's negative bottom margins: buttons get 30 height
+            // with 10 spacing, and StackBottoni loses its bottom gap.
+            if(Device.RuntimePlatform == "iOS")
+            {
+                a1.Margin = new Thickness(0, 10, 0, 10);
+                a2.Margin = new Thickness(0, 10, 0, 10);
+                a1.HeightRequest = 30;
+                a2.HeightRequest = 30;
+                StackBottoni.Margin = new Thickness(0, 0, 0, 0);
+            }
+        }
+    }
+}
