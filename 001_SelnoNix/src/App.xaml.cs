@@ -1,5 +1,8 @@
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using SelnoNix.Login;
+
+[assembly: XamlCompilation(XamlCompilationOptions.Compile)]
 
 namespace SelnoNix
 {

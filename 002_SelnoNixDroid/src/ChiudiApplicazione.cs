@@ -2,6 +2,8 @@ using SelnoNix;
 using SelnoNix.Droid;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(ChiudiApplicazione))]
+
 namespace SelnoNix.Droid
 {
     public class ChiudiApplicazione : SelnoNix.Utility.ExitApp

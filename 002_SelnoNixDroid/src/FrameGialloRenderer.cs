@@ -2,9 +2,12 @@ using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms;
 using Android.Content;
 using Android.Graphics;
+using Rect = Android.Graphics.Rect;
 using SelnoNix.Droid;
 using SelnoNix.Utility;
 using Xamarin.Forms.PlatformConfiguration;
+
+[assembly: ExportRenderer(typeof(Frame_AvvertenzaGiallo), typeof(FrameGialloRenderer))]
 
 namespace SelnoNix.Droid
 {

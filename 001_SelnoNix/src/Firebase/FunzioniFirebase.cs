@@ -11,8 +11,6 @@ using SelnoNix.Comparatori;
 using Xamarin.Forms;
 using Plugin.FirebasePushNotification;
 using Firebase.Auth;
-using Plugin.Settings;
-using Plugin.Settings.Abstractions;
 using Newtonsoft.Json;
 using Firebase.Database.Query;
 using Newtonsoft.Json.Linq;
@@ -762,8 +760,8 @@ namespace SelnoNix.Firebase
 								{
 									OggettoVenditePrEvento singolo = new OggettoVenditePrEvento();
 									singolo.IDpr = pr.IDutente;
-									singolo.IDEvento = tipo;
-									singolo.venduti_tipo[IDevento] = (int)element[tipo];
+									singolo.IDEvento = IDevento;
+									singolo.venduti_tipo[tipo] = (int)element[tipo];
 									da_ritornare.Add(singolo);
 								}
 

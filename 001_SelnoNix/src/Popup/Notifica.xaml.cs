@@ -8,7 +8,7 @@ namespace SelnoNix.Popup
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Notifica : Rg.Plugins.Popup.Pages.PopupPage
     {
-        public Notifica(string Titolo, string Testo, Color Sfondo, Image img)
+        public Notifica(string Titolo, string Testo, Color Sfondo, Image img = null)
         {
             InitializeComponent();
             // A null image hides the image slot; a non-null one is not assigned here, so the slot

@@ -26,7 +26,7 @@ namespace SelnoNix.Popup
             await Navigation.PopPopupAsync();
         }
 
-        async Task reset_password(object sender,EventArgs e)
+        async void reset_password(object sender,EventArgs e)
         {
             // Only a non-empty value containing "@" is sent; the service does any stricter
             // validation.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SelnoNix.Utilities;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Animations;
 using SelnoNix.Oggetti;

@@ -7,7 +7,7 @@ namespace SelnoNix.Utility
         /// <summary>
         /// Restituisce la data e ora da un Timestamp Unix
         /// </summary>
-        public static DateTime UnixTimeStampToDateTime(long unixTimeStamp)
+        public static DateTime UnixTimeStampToDateTime(this long unixTimeStamp)
         {
             // Unix timestamp is seconds past epoch
             System.DateTime dtDateTime = new DateTime(1970, 1, 1, 0, 0, 0, 0, System.DateTimeKind.Utc);

@@ -1,5 +1,4 @@
 using SelnoNix.Oggetti;
-using SelnoNix.Pagine;
 using Microcharts;
 using Newtonsoft.Json;
 using Plugin.FirebasePushNotification;
@@ -403,7 +402,7 @@ namespace SelnoNix.Utility
         /// in ricaviTotaliEvento. With PagamentoLocale set, the chart gets one more slice for
         /// booked tables. Unknown types fall back to a single "Lista" slice.
         /// </summary>
-        public static Entry[] graficoTotale(OggettoEvento input)
+        public static Entry[] graficoTotale(this OggettoEvento input)
         {
             Entry[] chart = null;
             switch (input.Tipo)
@@ -518,7 +517,7 @@ namespace SelnoNix.Utility
         /// per table. Example "Lista+Tavolo" with 10 list at 15, 2 tables at 100 and
         /// PagamentoLocale with 3 booked: 150 + 200 + 300 = 650.
         /// </summary>
-        public static double ricaviTotaliEvento(OggettoEvento input)
+        public static double ricaviTotaliEvento(this OggettoEvento input)
         {
             double result = 0.0;
             switch (input.Tipo)

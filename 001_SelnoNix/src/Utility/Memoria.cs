@@ -194,7 +194,7 @@ namespace SelnoNix.Utility
         public static void isLoginNewAccount(string email, string password)
         {
             string[] retrivePass = Funzioni.CaricaCredenziali();
-            if (!(retrivePass == null || retrivePass[0].Equals("")))
+            if (!(retrivePass == null || retrivePass[0] == null || retrivePass[0].Equals("")))
             {
                 if (!retrivePass[0].Equals(email))
                 {

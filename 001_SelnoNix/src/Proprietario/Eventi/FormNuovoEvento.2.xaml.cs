@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using SelnoNix.Oggetti;
-using SelnoNix.WebServices;
 
 using System.IO;
 using Xamarin.Auth;
@@ -21,7 +20,7 @@ namespace SelnoNix.Proprietario.Eventi
         /// Lets the owner pick a cover from the camera, the gallery or the venue's cover. Choosing
         /// "Indietro" or dismissing the sheet leaves every field unchanged.
         /// </summary>
-        async Task BottoneImmagine_Clicked(object sender, EventArgs e)
+        async void BottoneImmagine_Clicked(object sender, EventArgs e)
         {
             //Creo la variabile action per la scelta dell'immagine
             string action = await DisplayActionSheet("Aggiungi un Immagine: Seleziona una fonte.", "Indietro", null, "Camera", "Libreria", "Copertina Locale");

@@ -1,5 +1,4 @@
 using SelnoNix.Oggetti;
-using Plugin.Settings;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -241,7 +241,7 @@ namespace SelnoNix.Proprietario.Eventi
                         }};
                     break;
                 case "Totale":
-                    listEntries=graficoTotale(corrente);                                        
+                    listEntries=corrente.graficoTotale();                                        
                     break;
             }
 

@@ -96,11 +96,11 @@ namespace SelnoNix.Proprietario.Menu
                     bool act = false;
                     // The dialog is awaited on the main thread while true is returned at once, so
                     // the system never handles this back press itself; exiting happens only
-                    // through IMenuService, and if no service is registered nothing happens.
+                    // through the ExitApp service, and if no service is registered nothing happens.
                     Device.BeginInvokeOnMainThread(async () => {
                         if (act = await DisplayAlert("Sei sicuro di voler uscire da SelnoNix?", "", "Si", "Indietro"))
                         {
-                            IMenuService service = DependencyService.Get<IMenuService>();
+                            ExitApp service = DependencyService.Get<ExitApp>();
                             if (service != null)
                             {
                                 service.ExitApp();

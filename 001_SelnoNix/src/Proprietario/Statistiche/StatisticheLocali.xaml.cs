@@ -326,7 +326,7 @@ namespace SelnoNix.Proprietario.Statistiche
         {
             TapGestureRecognizer gest = new TapGestureRecognizer();
             gest.Tapped += (s, e) => {
-                OggettoUtente pr = carousel_pr.Item as OggettoUtente;
+                OggettoUtente pr = carousel_pr.CurrentItem as OggettoUtente;
                 if (pr != null)
                 {
                     Navigation.PushAsync(new PaginaUtente(pr));
@@ -335,9 +335,9 @@ namespace SelnoNix.Proprietario.Statistiche
             carousel_pr.GestureRecognizers.Add(gest);
         }
 
-        void nuovo_pr_selezionato(object sender, SelectedItemChangedEventArgs e)
+        void nuovo_pr_selezionato(object sender, CurrentItemChangedEventArgs e)
         {
-            OggettoUtente pr = (OggettoUtente)e.SelectedItem;
+            OggettoUtente pr = (OggettoUtente)e.CurrentItem;
             if (pr != null)
             {
                 mostraBigliettiVenduti(pr);
