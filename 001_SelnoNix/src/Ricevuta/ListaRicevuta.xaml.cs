@@ -132,7 +132,7 @@ namespace SelnoNix.Ricevuta
 			listaEventi.Sort();
 			listaEventi.Reverse();
 
-			listaParametri.ItemsSource = listaEventi;
+			cambia_cosa_vedere(SegmentControl, new SegmentedControl.FormsPlugin.Abstractions.ValueChangedEventArgs { NewValue = SegmentControl.SelectedSegment });
 		}
 
 

@@ -82,8 +82,7 @@ namespace SelnoNix.Ricevuta
             // Month abbreviations may end with a dot in some cultures; it is turned into a space
             // and trimmed away.
             MeseInizioEvento.Text = eventoCorrente.DataInizioEvento.ToString("MMM").ToUpper().Replace('.', ' ').TrimEnd();
-            // The time shown under the start date comes from DataFineEvento.
-            OrarioInizioEvento.Text = eventoCorrente.DataFineEvento.ToString("HH:mm");
+            OrarioInizioEvento.Text = eventoCorrente.DataInizioEvento.ToString("HH:mm");
             NomeEvento.Text = eventoCorrente.NomeEvento;
             NomeLocale.Text = localeCorrente.Nome;
             GenereEvento.Text = eventoCorrente.Genere;

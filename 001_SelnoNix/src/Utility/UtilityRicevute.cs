@@ -136,7 +136,7 @@ namespace SelnoNix.Utility
 				}
 			}	
 
-			return input.nTavoliPrenotati * ottieniPercentuale(input.PrezzoTavolo, tassoTavolo);
+			return input.nTavoli * ottieniPercentuale(input.PrezzoTavolo, tassoTavolo);
 		}
 
 		private static double dovutoTavoliPrenotati(OggettoEvento input, Dictionary<string, double> tassi)
@@ -161,7 +161,7 @@ namespace SelnoNix.Utility
 				}
 			}
 
-			return input.nTavoli * ottieniPercentuale(input.PrezzoTavolo, tassoTavolo);
+			return input.nTavoliPrenotati * ottieniPercentuale(input.PrezzoTavolo, tassoTavolo);
 		}
 
 		private static double ottieniPercentuale(double tot, double percentuale)
