@@ -31,6 +31,7 @@ namespace SelnoNix.Proprietario.Gestione_Personale
             localeCorrente = locale;
             giaCollab = vecchiCollab;
             giaPr = vecchiPr;
+            InitializeComponent();
             // The download starts without being awaited, so giaPr and giaCollab can still be null
             // when scaricaLista finishes and mostraPersonaleDiInteresse reads their Count.
             if(giaPr==null || giaCollab == null)
@@ -45,7 +46,6 @@ namespace SelnoNix.Proprietario.Gestione_Personale
 
             // UIPagina and the ItemTemplate assignment use named controls, so they must come after
             // InitializeComponent.
-            InitializeComponent();
             UIPagina();
             listaDipendenti.ItemTemplate = new DataTemplate(typeof(celle.cella_Utente));
         }

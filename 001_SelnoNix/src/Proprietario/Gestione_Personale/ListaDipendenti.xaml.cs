@@ -155,7 +155,7 @@ namespace SelnoNix.Proprietario.Gestione_Personale
                 #region cancella
                 if (collab != null)
                 {
-                    path = "Collaboratori/" + localeCorrente.IDlocale + "/" + collab.ID;
+                    path = "CollaboratoriLocali/" + localeCorrente.IDlocale + "/" + collab.ID;
                     try
                     {
                         await FunzioniFirebase.EliminaOggetto(path);
