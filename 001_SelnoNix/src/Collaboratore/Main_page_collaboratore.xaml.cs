@@ -155,9 +155,8 @@ namespace SelnoNix.Collaboratore
             {
                 tuoi_locali = Funzioni.caricaOggettoMemoria(Funzioni.LOCALI_COLLABORATORE) as List<OggettoLocale>;
                 tuoi_eventi = Funzioni.caricaOggettoMemoria(Funzioni.EVENTI_COLLABORATORE) as List<OggettoEvento>;
-                // The first cached event is treated as the next one, so the cached list must be
-                // non-empty and keep its saved order.
-                determinaStatoProssimoEvento(tuoi_eventi[0], tuoi_locali);
+                // The next one is picked from the cached list, which must keep its saved order.
+                determinaStatoProssimoEvento(tuoi_eventi, tuoi_locali);
             }
             else
             {
@@ -200,20 +199,23 @@ namespace SelnoNix.Collaboratore
             }
 
             #endregion
-            // The first event returned is taken as the next one; the order comes from the cloud
+            // The next event is picked from the list; the order comes from the cloud
             // query.
-            await determinaStatoProssimoEvento(tuoi_eventi[0], tuoi_locali);
+            await determinaStatoProssimoEvento(tuoi_eventi, tuoi_locali);
         }
 
-        private async Task determinaStatoProssimoEvento(OggettoEvento evento, List<OggettoLocale> locali)
+        private async Task determinaStatoProssimoEvento(List<OggettoEvento> eventi, List<OggettoLocale> locali)
         {
             // Uses the server's clock, so a wrong device clock cannot make a past event look
             // upcoming.
             long data = await FunzioniFirebase.getData();
+            // The list is sorted by end time descending, so the last one not yet ended is the
+            // soonest.
+            OggettoEvento evento = eventi.FindLast(ev => ev.FineEvento > data);
 
-            // An event already ended leaves the previous next event and venue untouched, so a
+            // With every event ended the previous next event and venue stay untouched, so a
             // stale one can still be shown.
-            if (evento.FineEvento > data)
+            if (evento != null)
             {
                 prossimo = evento;
 

@@ -31,7 +31,7 @@ namespace SelnoNix.Scanner
                 IDUtentiPartecipanti = await FunzioniFirebase.GetPartecipantiEvento(EventoCorrente.IDEvento);
                 EventoCorrente = await FunzioniFirebase.GetOggettoEvento(EventoCorrente.IDEvento);
                 if(labelPartecipanti!=null)
-                labelPartecipanti.Text = "Partecipanti: "+EventoCorrente.nPartecipanti.ToString();
+                labelPartecipanti.Text = "Partecipanti: "+IDUtentiPartecipanti.Count.ToString();
             }
         }
 
