@@ -189,6 +189,9 @@ namespace Xamarin.Forms.Platform.Android
                         ? $"{Quote(picker.Items[picker.SelectedIndex])} (item {picker.SelectedIndex} of {picker.Items.Count})"
                         : $"(none of {picker.Items.Count} items{(string.IsNullOrEmpty(picker.Title) ? "" : ", " + Quote(picker.Title))})";
                     break;
+                case Stepper stepper:
+                    value = stepper.Value.ToString();
+                    break;
                 case DatePicker date:
                     value = date.Date.ToString("yyyy-MM-dd");
                     break;

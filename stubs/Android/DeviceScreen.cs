@@ -262,6 +262,10 @@ namespace Xamarin.Forms.Platform.Android
                         {
                             input.Text = command;
                         }
+                        else if (view is Stepper stepper)
+                        {
+                            stepper.Value = Number(command);
+                        }
                         else
                         {
                             throw Cannot(view, "type into");

@@ -78,6 +78,7 @@ namespace SelnoNix.Proprietario.Eventi
         private void stepper_eta_changed(object sender, ValueChangedEventArgs e)
         {
             EtaMinima.Text = e.NewValue.ToString();
+            EventoCorrente.Eta = (int)e.NewValue;
 
         }
 

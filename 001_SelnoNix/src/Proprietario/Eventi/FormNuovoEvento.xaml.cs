@@ -115,7 +115,8 @@ namespace SelnoNix.Proprietario.Eventi
             NomeEvento.FontSize = SetterColori.GrandezzaFont(LocaleCorrente);
             PickerGenere.ItemsSource = Funzioni.LISTA_GENERI;
             PickerGenere.SelectedIndex = 0;
-            EventoCorrente.Genere = Funzioni.LISTA_GENERI[0];
+            // An edited event keeps its stored genre; mostraDatiEventoDaModificare selects it.
+            if (!modifica) EventoCorrente.Genere = Funzioni.LISTA_GENERI[0];
         }
 
         /// <summary>
@@ -153,6 +154,11 @@ namespace SelnoNix.Proprietario.Eventi
             ArtistaEvento.Text = EventoCorrente.Artista;
             DescrizioneEvento.Text = EventoCorrente.Descrizione;
             PickerGenere.SelectedItem = EventoCorrente.Genere;
+            if (EventoCorrente.Restrizioni)
+            {
+                StepperEta.Value = EventoCorrente.Eta;
+                DescrizioneRestrizioni.Text = EventoCorrente.Descrizione_restrizioni;
+            }
             ImmagineCopertinaEvento.Source = EventoCorrente.ImmagineCopertina;
             // Tipo decides which optional sections are refilled. "Lista+Prevendita+Tavolo" has
             // both presales and tables. Any value not listed here is treated as a plain list, with
