@@ -39,12 +39,12 @@ namespace SelnoNix.Popup
             // constructor always returns to the default menu.
             if(ToLocali) //creato locale
             {
-                Application.Current.MainPage = new MasterDetailMenu(MasterDetailMenu.Proprietario)
-                { Detail = new NavigationPage(new LocaliView(MasterDetailMenu.Proprietario, 1)) };
+                Application.Current.MainPage = new NavigationPage(new MasterDetailMenu(MasterDetailMenu.Proprietario)
+                { Detail = new NavigationPage(new LocaliView(MasterDetailMenu.Proprietario, 1)) });
             }
             else //creato evento
             {
-                Application.Current.MainPage = new MasterDetailMenu(MasterDetailMenu.Proprietario);
+                Application.Current.MainPage = new NavigationPage(new MasterDetailMenu(MasterDetailMenu.Proprietario));
             }
 
             // Runs after MainPage is replaced, to dismiss the loading indicator pushed above.

@@ -25,7 +25,7 @@ namespace SelnoNix.Registrazione
 
         private FirebaseAuthLink sessione;
 
-        private OggettoProprietario new_proprietario;
+        private OggettoProprietario new_proprietario = new OggettoProprietario();
         private OggettoCollaboratore new_collaboratore;
 
         public Registrazione_page()
@@ -345,6 +345,7 @@ namespace SelnoNix.Registrazione
                 if (new_collaboratore != null)
                 {
                     Funzioni.salvaOggettoMemoria(Funzioni.COLLABORATORE_CORRENTE, new_collaboratore);
+                    await Navigation.PopPopupAsync();
                     Navigation.InsertPageBefore(new Collaboratore.Main_page_collaboratore(new_collaboratore), Navigation.NavigationStack[0]);
                 }
 

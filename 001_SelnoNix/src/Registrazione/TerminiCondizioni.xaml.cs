@@ -24,16 +24,16 @@ namespace SelnoNix.Registrazione
         }
 
         /// <summary>
-        /// The page is popped before account creation and the loading indicator is pushed after it;
+        /// The page is popped and the loading indicator is pushed before account creation, whose paths close it;
         /// the pop is not awaited, so its animation may still run while credentials are generated.
         /// </summary>
         void TerminiAccettati(object sender, EventArgs e)
         {
             Navigation.PopPopupAsync(true);
 
-            input.generaCredenziali(email, password);
-
             Navigation.PushPopupAsync(new Popup.Loading_indicator(), true);
+
+            input.generaCredenziali(email, password);
 
 
         }

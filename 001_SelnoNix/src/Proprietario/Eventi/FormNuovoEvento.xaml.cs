@@ -100,7 +100,7 @@ namespace SelnoNix.Proprietario.Eventi
                 bool risp = await DisplayAlert("Sei Sicuro di voler uscire?", "Tutte le modifiche andranno perse.", "Ok", "Indietro");
                 if (risp == true)
                 {
-                    Xamarin.Forms.Application.Current.MainPage = new Menu.MasterDetailMenu(Menu.MasterDetailMenu.Proprietario);
+                    Xamarin.Forms.Application.Current.MainPage = new NavigationPage(new Menu.MasterDetailMenu(Menu.MasterDetailMenu.Proprietario));
                 }
             });
             return true;

@@ -81,7 +81,7 @@ namespace SelnoNix.Proprietario.Eventi
             }
             // This runs whether or not the delete succeeded, so the whole menu is rebuilt in both
             // cases and the page just popped is replaced anyway.
-            Application.Current.MainPage = new Menu.MasterDetailMenu(Menu.MasterDetailMenu.Proprietario);
+            Application.Current.MainPage = new NavigationPage(new Menu.MasterDetailMenu(Menu.MasterDetailMenu.Proprietario));
         }
         
         private void PopolaLista()
