@@ -143,6 +143,7 @@ namespace Xamarin.Forms.Platform.Android
                 {
                     shown.Add(page);
                     page.IsPlatformEnabled = true;
+                    ShowCarousels(page);
                     page.SendAppearing();
                     if (dirty)
                     {
