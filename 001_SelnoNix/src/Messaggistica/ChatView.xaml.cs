@@ -103,12 +103,13 @@ namespace SelnoNix.Messaggistica
                             foreach (var item in e.NewItems)
                             {
                                 OggettoMessaggio mex = item as OggettoMessaggio;
-                                //Prevengo l'add dei miei messaggi e di quelli già letti
-                                if (ConversazioneCorrente.conversazione.Contains(mex) || mex.Mittente.Equals(PrimaryID))
+                                //Prevengo l'add dei miei messaggi e di quelli già mostrati
+                                if (MessaggiInviati.Contains(mex) || mex.Mittente.Equals(PrimaryID))
                                     return;
-                                // Recording the message here lets the Contains check above skip it
-                                // when the feed reports it again.
-                                ConversazioneCorrente.conversazione.Add(mex);
+                                // The list page's handler may already have put the message in the
+                                // same conversation object, so it is recorded only when missing.
+                                if (!ConversazioneCorrente.conversazione.Contains(mex))
+                                    ConversazioneCorrente.conversazione.Add(mex);
                                 ContentView contenuto_messaggio = MessageFactory.GeneraMessaggioEntrante(mex);
                                 // The feed raises its events off the UI thread, so the layout is
                                 // only touched on the main thread.
@@ -345,8 +346,9 @@ namespace SelnoNix.Messaggistica
         {
             base.OnDisappearing();
             // Saves the conversation locally each time the page leaves the screen, including
-            // messages received live while it was open.
-            Memoria.aggiornaOggettoMemoria(ConversazioneCorrente);
+            // messages received live while it was open; a new chat left empty is not kept.
+            if (ConversazioneCorrente.conversazione.Count != 0)
+                Memoria.aggiornaOggettoMemoria(ConversazioneCorrente);
         }
     }
 }

@@ -260,13 +260,13 @@ namespace SelnoNix.Messaggistica
         private async Task scaricaMessaggi()
         {
             //Scarica messaggi per proprietario o collaboratore
-            if (corr_c == null)
+            if (corr_p == null)
             {
-                //Proprietario
+                //Collaboratore
                 Dictionary<string, List<OggettoMessaggio>> d = new Dictionary<string, List<OggettoMessaggio>>();
-                // An owner's conversations are named only from the owner list, while a
-                // collaborator's also fall back to the user map.
-                d = await FunzioniFirebase.scaricaMessaggi(corr_p.ID);
+                // A collaborator's conversations are named only from the owner list, while an
+                // owner's come from the collaborators and fall back to the user map.
+                d = await FunzioniFirebase.scaricaMessaggi(corr_c.ID);
 
                 if (d.Keys.Count != 0)
                 {
@@ -292,9 +292,9 @@ namespace SelnoNix.Messaggistica
             }
             else
             {
-                //Collaboratore
+                //Proprietario
                 Dictionary<string, List<OggettoMessaggio>> d = new Dictionary<string, List<OggettoMessaggio>>();
-                d = await FunzioniFirebase.scaricaMessaggi(corr_c.ID);
+                d = await FunzioniFirebase.scaricaMessaggi(corr_p.ID);
 
                 if (d.Keys.Count != 0)
                 {

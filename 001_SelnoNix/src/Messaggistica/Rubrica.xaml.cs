@@ -240,7 +240,7 @@ namespace SelnoNix.Messaggistica
                 OggettoConversazione conv = MessagesView.conversazioni.Find(item => item.Mittente.Equals(IDobj));
 
                 if (conv == null)
-                    conv = new OggettoConversazione();
+                    conv = new OggettoConversazione() { Mittente = IDobj };
 
                 await Navigation.PushAsync(new ChatView(conv, prop_corrente, null,AltroUtente));
 
@@ -250,7 +250,7 @@ namespace SelnoNix.Messaggistica
                 OggettoConversazione conv = MessagesView.conversazioni.Find(item => item.Mittente.Equals(IDobj));
 
                 if (conv == null)
-                    conv = new OggettoConversazione();
+                    conv = new OggettoConversazione() { Mittente = IDobj };
 
                 await Navigation.PushAsync(new ChatView(conv, null, collab_corrente,AltroUtente));
             }

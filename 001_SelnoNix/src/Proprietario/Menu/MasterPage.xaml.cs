@@ -139,6 +139,7 @@ namespace SelnoNix.Proprietario.Menu
                                }
                                }
                              };
+                         PrimaVolta = false;
                      }
                      catch (Exception)
                      {
