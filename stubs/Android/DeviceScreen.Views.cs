@@ -85,7 +85,8 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
-        // A button without x:Name is known by what it shows: its text, else its image.
+        // A button without x:Name is known by what it shows: its text, else its image, else (a bare button laid over
+        // an image) by the handler its tap runs.
         static string ButtonName(Element element)
         {
             var button = element as Button;
@@ -93,7 +94,8 @@ namespace Xamarin.Forms.Platform.Android
             {
                 return null;
             }
-            return !string.IsNullOrEmpty(button.Text) ? button.Text : (button.ImageSource as FileImageSource)?.File;
+            var clicked = typeof(Button).GetField(nameof(Button.Clicked), BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(button) as Delegate;
+            return !string.IsNullOrEmpty(button.Text) ? button.Text : (button.ImageSource as FileImageSource)?.File ?? clicked?.Method.Name;
         }
 
         // Fields of the app's classes (not of Xamarin.Forms) that hold elements; XamlG's generated fields first.
