@@ -156,8 +156,7 @@ namespace Xamarin.Forms
     {
         static string PathOf(string path)
         {
-            string data = Environment.GetEnvironmentVariable("SELNONIX_DATA");
-            return Path.Combine(string.IsNullOrEmpty(data) ? "selnonix-data" : data, "app-files", path);
+            return DatiDispositivo.Percorso("app-files", path);
         }
 
         public Task CreateDirectoryAsync(string path)

@@ -146,8 +146,7 @@ namespace Firebase.Auth
 
         static string Percorso(string nome)
         {
-            string d = Environment.GetEnvironmentVariable("SELNONIX_DATA");
-            return Path.Combine(Path.GetFullPath(string.IsNullOrEmpty(d) ? "selnonix-data" : d), nome);
+            return DatiDispositivo.Percorso(nome);
         }
 
         static T Leggi<T>(string nome, T vuoto) where T : JToken

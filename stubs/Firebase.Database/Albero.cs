@@ -17,8 +17,7 @@ namespace Firebase.Database
 
         static string File()
         {
-            string d = Environment.GetEnvironmentVariable("SELNONIX_DATA");
-            return Path.Combine(Path.GetFullPath(string.IsNullOrEmpty(d) ? "selnonix-data" : d), "database.json");
+            return DatiDispositivo.Percorso("database.json");
         }
 
         internal static JToken Parse(string testo)

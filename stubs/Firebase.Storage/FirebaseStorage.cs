@@ -47,9 +47,7 @@ namespace Firebase.Storage
             {
                 if (stream == null)
                     throw new ArgumentNullException(nameof(stream));
-                string d = Environment.GetEnvironmentVariable("SELNONIX_DATA");
-                string cartella = Path.Combine(Path.GetFullPath(string.IsNullOrEmpty(d) ? "selnonix-data" : d), "storage");
-                string file = Path.Combine(new[] { cartella }.Concat(percorso).ToArray());
+                string file = DatiDispositivo.Percorso(new[] { "storage" }.Concat(percorso).ToArray());
                 Directory.CreateDirectory(Path.GetDirectoryName(file));
                 using (FileStream uscita = File.Create(file))
                 {

@@ -21,14 +21,13 @@ namespace Plugin.FirebasePushNotification
         {
             get
             {
-                string data = Environment.GetEnvironmentVariable("SELNONIX_DATA");
-                string file = Path.Combine(string.IsNullOrEmpty(data) ? "selnonix-data" : data, "push-token.txt");
+                string file = DatiDispositivo.Percorso("push-token.txt");
                 if (File.Exists(file))
                 {
                     return File.ReadAllText(file).Trim();
                 }
                 string token = "push-" + Guid.NewGuid().ToString("N");
-                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(file)));
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
                 File.WriteAllText(file, token);
                 return token;
             }

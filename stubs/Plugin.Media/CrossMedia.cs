@@ -26,8 +26,7 @@ namespace Plugin.Media
 
         private static MediaFile Newest()
         {
-            string data = Environment.GetEnvironmentVariable("SELNONIX_DATA");
-            var galleria = new DirectoryInfo(Path.Combine(string.IsNullOrEmpty(data) ? "selnonix-data" : data, "gallery"));
+            var galleria = new DirectoryInfo(DatiDispositivo.Percorso("gallery"));
             if (!galleria.Exists)
             {
                 return null;

@@ -52,8 +52,7 @@ namespace Xamarin.Auth
 
         private static string Percorso()
         {
-            string data = Environment.GetEnvironmentVariable("SELNONIX_DATA");
-            return Path.Combine(string.IsNullOrEmpty(data) ? "selnonix-data" : data, "accountstore.json");
+            return DatiDispositivo.Percorso("accountstore.json");
         }
     }
 }

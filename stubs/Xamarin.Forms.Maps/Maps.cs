@@ -64,8 +64,7 @@ namespace Xamarin.Forms.Maps
         // Every place whose name appears in the address (ignoring case), longest name first.
         public Task<IEnumerable<Position>> GetPositionsForAddressAsync(string address)
         {
-            string data = Environment.GetEnvironmentVariable("SELNONIX_DATA");
-            string file = Path.Combine(string.IsNullOrEmpty(data) ? "selnonix-data" : data, "places.json");
+            string file = DatiDispositivo.Percorso("places.json");
             if (address == null || !File.Exists(file))
             {
                 return Task.FromResult(Enumerable.Empty<Position>());
