@@ -18,18 +18,13 @@ namespace Xamarin.Forms.Platform.Android
         // The named view (or toolbar item) on the visible page or popup, or null.
         public static Element FindView(string name)
         {
-            return FindNamed(name);
-        }
-
-        static Element FindNamed(string name)
-        {
             var page = VisiblePage;
             return page == null ? null : NamedViews(page).Where(n => n.Name == name).Select(n => n.View).FirstOrDefault();
         }
 
         static T Find<T>(string name) where T : Element
         {
-            var view = FindNamed(name) ?? throw new CommandException($"no view named '{name}' on this screen");
+            var view = FindView(name) ?? throw new CommandException($"no view named '{name}' on this screen");
             return view as T ?? throw new CommandException($"{name} is a {view.GetType().Name}, not a {typeof(T).Name}");
         }
 

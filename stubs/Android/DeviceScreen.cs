@@ -375,7 +375,7 @@ namespace Xamarin.Forms.Platform.Android
 
         static void Tap(string name)
         {
-            var item = ToolbarItems().FirstOrDefault(t => t.Text == name) ?? FindNamed(name) as ToolbarItem;
+            var item = ToolbarItems().FirstOrDefault(t => t.Text == name) ?? FindView(name) as ToolbarItem;
             if (item != null)
             {
                 ((IMenuItemController)item).Activate();
