@@ -3,7 +3,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Newtonsoft.Json.Linq;
 using SelnoNix.Oggetti;
 using SelnoNix.Proprietario.Eventi;
@@ -22,8 +21,6 @@ namespace SelnoNix.Tests
         // font) in two days, Latina, restricted to 21.
         static Telefono Accesso()
         {
-            // A fresh process: the form's picked cover is static.
-            typeof(FormNuovoEvento).GetField("StreamImmagineCopertina", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             var telefono = new Telefono(Dati.Base(), Dati.Proprietario);
             var blu = (JObject)telefono.Database["Locali"]["LOC1"].DeepClone();
             blu["Nome"] = "Blu Bar"; blu["ColorePagina"] = "Blu"; blu["Font"] = "Alba Super";
@@ -114,6 +111,23 @@ namespace SelnoNix.Tests
             }
         }
 
+        [Fact]
+        public void DueEventiDiSeguitoTengonoOgnunoLaSuaCopertina()
+        {
+            using (var t = Accesso())
+            {
+                t.Foto();
+                t.Esegui(Modulo);
+                t.Esegui("tap BottoneImmagine", "answer Libreria", "tap Crea", "tap Home");
+                t.Esegui(Modulo.Select(c => c.Replace("Festa", "Festa2")).ToArray());
+                t.Esegui("tap Crea");
+                var eventi = ((JObject)t.Database["Eventi"]).Properties().Where(p => !p.Name.StartsWith("EV")).ToDictionary(p => (string)p.Value["NomeEvento"], p => p.Name);
+                Assert.Equal((string)t.Database["Locali"]["LOC1"]["ImmagineCopertina"], (string)t.Database["Eventi"][eventi["Festa2"]]["ImmagineCopertina"]);
+                Assert.Equal(8, new FileInfo(t.Percorso("storage/Eventi/" + eventi["Festa"] + "/Copertina/ImmagineCopertina")).Length);
+                Assert.False(Directory.Exists(t.Percorso("storage/Eventi/" + eventi["Festa2"])));
+            }
+        }
+
         [Theory]
         [InlineData("", "Lista", 0)]
         [InlineData("toggle SwitchPrevendita|type NumeroPrevendite 10", "Lista+Prevendita", 0)]
@@ -168,12 +182,13 @@ namespace SelnoNix.Tests
                 Assert.Contains("PickerGenere: Picker \"Latina\"", modulo);
                 Assert.Contains("EtaMinima: Label \"21\"", modulo);
                 Assert.Contains("DescrizioneRestrizioni: Editor \"Dress code\"", modulo);
+                Assert.Contains("SwitchRestrizioni: Switch on", modulo);
                 Assert.DoesNotContain("SwitchPrevendita", modulo);
 
                 Assert.Contains("[Ok] [Indietro] -> Indietro", t.Esegui("answer no", "back"));
                 Assert.IsType<FormNuovoEvento>(t.Pagina);
 
-                t.Esegui("type ArtistaEvento DJ Zed", "toggle SwitchRestrizioni", "type StepperEta 23");
+                t.Esegui("type ArtistaEvento DJ Zed", "type StepperEta 23");
                 Assert.Contains("Evento creato con successo", t.Esegui("tap Salva"));
                 JObject ev = (JObject)t.Database["Eventi"]["EV3"];
                 Assert.Equal(("DJ Zed", "Latina", 23, "Dress code", "Lista", inizio),

@@ -61,6 +61,7 @@ namespace SelnoNix.Tests
                 string url = (string)nodo["ImmagineProfilo"];
                 Assert.Equal(new System.Uri(file).AbsoluteUri, url);
                 Assert.Equal("Ada", (string)nodo["Nome"]);
+                Assert.NotNull(nodo["token"]);
                 Assert.Contains("ImmagineProfilo: CachedImage " + url, schermo);
 
                 // The menu is built from the owner's node at the next sign-in.

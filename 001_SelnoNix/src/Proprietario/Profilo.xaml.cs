@@ -117,10 +117,11 @@ namespace SelnoNix.Proprietario
 
         async Task aggiornaNodoProprietario(string img)
         {
-            // The remote node, the cached copy and the shown image are updated in this order, all
-            // from the same returned URL.
+            // The remote photo child, the cached copy and the shown image are updated in this
+            // order, all from the same returned URL. Only the child is written, so the node's
+            // push token stays.
             proprietario.ImmagineProfilo = img;
-            await FunzioniFirebase.caricaOggettoFirebase("Proprietari/" + proprietario.ID, proprietario);
+            await FunzioniFirebase.caricaOggettoFirebase("Proprietari/" + proprietario.ID + "/ImmagineProfilo", img);
             Funzioni.salvaOggettoMemoria(Funzioni.PROPRIETARIO_CORRENTE, proprietario);
             ImmagineProfilo.Source = proprietario.ImmagineProfilo;
         }

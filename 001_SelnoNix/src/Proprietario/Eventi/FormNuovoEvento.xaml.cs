@@ -17,15 +17,13 @@ namespace SelnoNix.Proprietario.Eventi
         public Color coloreSecondarioLocale { get; set; }
         OggettoEvento EventoCorrente;
         /// <summary>
-        /// Static, so every instance of this page shares this value. A path set by one form is
-        /// still there when the next form opens.
+        /// The cover's path for this form only.
         /// </summary>
-        static string PathFoto = null;
+        string PathFoto = null;
         /// <summary>
-        /// Static like PathFoto. A cover stream picked on one form is seen by any later form, and
-        /// CreaEvento uploads it whenever it is not null.
+        /// The cover stream picked on this form. CreaEvento uploads it whenever it is not null.
         /// </summary>
-        static Stream StreamImmagineCopertina = null;
+        Stream StreamImmagineCopertina = null;
         public Color alph = new Color(0, 0, 0, 0.35);
         bool modifica = false;
 
@@ -158,6 +156,7 @@ namespace SelnoNix.Proprietario.Eventi
             {
                 StepperEta.Value = EventoCorrente.Eta;
                 DescrizioneRestrizioni.Text = EventoCorrente.Descrizione_restrizioni;
+                SwitchRestrizioni.IsToggled = true;
             }
             ImmagineCopertinaEvento.Source = EventoCorrente.ImmagineCopertina;
             // Tipo decides which optional sections are refilled. "Lista+Prevendita+Tavolo" has
