@@ -1,11 +1,13 @@
 // Stand-in for the Firebase Realtime Database server: one JSON tree kept in
 // $SELNONIX_DATA/database.json (missing file = empty tree), re-read and rewritten on every call,
-// plus the live observers that writes notify.
+// plus the live observers that writes notify: this process's own writes, and another program's writes to the file (a
+// FileSystemWatcher, started by the first observer, runs them through that observer's thread's queue, the main thread's).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -14,6 +16,9 @@ namespace Firebase.Database
     internal static class Albero
     {
         internal static readonly List<Osservatore> Osservatori = new List<Osservatore>();
+        static FileSystemWatcher sentinella;
+        // The file's text as this process last wrote or noticed it.
+        static string visto;
 
         static string File()
         {
@@ -91,14 +96,20 @@ namespace Firebase.Database
             JToken radice = Imposta(Leggi(), percorso, 0, Pulisci(valore)) ?? new JObject();
             string file = File();
             Directory.CreateDirectory(Path.GetDirectoryName(file));
-            System.IO.File.WriteAllText(file, radice.ToString(Formatting.Indented));
+            visto = radice.ToString(Formatting.Indented);
+            System.IO.File.WriteAllText(file, visto);
+            Notifica(percorso);
+        }
 
+        // Runs the observers of the paths percorso touches (all of them for null).
+        static void Notifica(string[] percorso)
+        {
             Osservatore[] copia;
             lock (Osservatori)
             {
                 copia = Osservatori.ToArray();
             }
-            foreach (Osservatore o in copia.Where(o => Prefisso(o.Percorso, percorso) || Prefisso(percorso, o.Percorso)))
+            foreach (Osservatore o in copia.Where(o => percorso == null || Prefisso(o.Percorso, percorso) || Prefisso(percorso, o.Percorso)))
             {
                 try
                 {
@@ -109,6 +120,34 @@ namespace Firebase.Database
                     Console.Error.WriteLine("Firebase.Database observer " + string.Join("/", o.Percorso) + ": " + e);
                 }
             }
+        }
+
+        // Watches the data folder's database.json; a change that is not this process's own write runs every observer on
+        // the calling thread's context (the main thread's queue on the device).
+        internal static void Sorveglia()
+        {
+            string cartella = Path.GetDirectoryName(File());
+            if (sentinella?.Path == cartella)
+                return;
+            sentinella?.Dispose();
+            Directory.CreateDirectory(cartella);
+            var contesto = SynchronizationContext.Current ?? new SynchronizationContext();
+            sentinella = new FileSystemWatcher(cartella, "database.json");
+            FileSystemEventHandler cambiato = (s, e) => contesto.Post(_ => Esterno(), null);
+            sentinella.Changed += cambiato;
+            sentinella.Created += cambiato;
+            sentinella.Renamed += (s, e) => cambiato(s, e);
+            sentinella.EnableRaisingEvents = true;
+        }
+
+        static void Esterno()
+        {
+            string file = File();
+            string testo = System.IO.File.Exists(file) ? System.IO.File.ReadAllText(file) : null;
+            if (testo == visto)
+                return;
+            visto = testo;
+            Notifica(null);
         }
 
         static bool Prefisso(string[] corto, string[] lungo)

@@ -1,6 +1,7 @@
 // Stand-in for Firebase.Database's streaming (AsObservable + AsObservableCollection): the
 // collection starts with the node's children and every later write under the path raises
-// Add / Replace / Remove on it, synchronously on the writing thread.
+// Add / Replace / Remove on it, synchronously on the writing thread; another program's write to the file raises them
+// on the thread that subscribed (see Albero.Sorveglia).
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Newtonsoft.Json.Linq;
@@ -27,6 +28,7 @@ namespace Firebase.Database
             {
                 Albero.Osservatori.Add(osservatore);
             }
+            Albero.Sorveglia();
             return osservatore.Collezione;
         }
     }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Newtonsoft.Json.Linq;
 using SelnoNix.Firebase;
 using SelnoNix.Messaggistica;
@@ -76,7 +77,7 @@ namespace SelnoNix.Tests
             using (var telefono = Telefono())
             {
                 string schermo = Messaggi(telefono, chi);
-                Assert.Contains($"lista_messaggi: ListView 2 rows\n     [0] {primo}\n     [1] {secondo}", schermo);
+                Assert.Matches($"lista_messaggi: ListView 2 rows\n     \\[0\\] {primo} .*\n     \\[1\\] {secondo} ", schermo);
                 var righe = telefono.Vista<ListView>("lista_messaggi").ItemsSource.Cast<OggettoConversazione>().ToList();
                 Assert.Equal(foto, righe[0].ImmagineProfilo);
 
@@ -86,8 +87,20 @@ namespace SelnoNix.Tests
 
                 Arriva($"{chi}/{altro}/nuovo", Messaggio(altro, 1767900000, "Ci sei?"));
                 schermo = telefono.Esegui("screen");
-                Assert.Contains($"lista_messaggi: ListView 2 rows\n     [0] {secondo}\n     [1] {primo}", schermo);
+                Assert.Matches($"lista_messaggi: ListView 2 rows\n     \\[0\\] {secondo} .*\n     \\[1\\] {primo} ", schermo);
                 Assert.Null(DeviceScreen.LastError);
+            }
+        }
+
+        // Each row shows under the name the newest message (U1's is stored first) and its time.
+        [Fact]
+        public void LaListaMostraLUltimoMessaggioELaSuaOra()
+        {
+            using (var telefono = Telefono())
+            {
+                string ora(long data) => System.DateTimeOffset.FromUnixTimeSeconds(data).ToLocalTime().ToString("ddd HH:mm");
+                Assert.Contains($"[0] Carlo Bianchi | Nuovo | {ora(1767250000)}\n     [1] Bea Neri | Turno ok? | {ora(1767200100)}\n",
+                    Messaggi(telefono, Proprietario));
             }
         }
 
@@ -116,6 +129,19 @@ namespace SelnoNix.Tests
 
                 Arriva($"{chi}/{altro}/risposta", Messaggio(altro, 1767900000, "Perfetto"));
                 Assert.Contains("LabelTesto: Label \"Perfetto\"", telefono.Esegui("screen"));
+            }
+        }
+
+        // Another phone's message reaches this one as another program's write to database.json.
+        [Fact]
+        public void UnMessaggioScrittoNelDatabaseDaUnAltroProgrammaArrivaNellaChatAperta()
+        {
+            using (var telefono = Telefono())
+            {
+                Messaggi(telefono, Proprietario);
+                telefono.Esegui("select lista_messaggi 0");
+                telefono.Scrivi("Messaggi/OWN1/U1/esterno", Messaggio("U1", 1767900000, "Da fuori"));
+                Assert.True(SpinWait.SpinUntil(() => telefono.Esegui("screen").Contains("LabelTesto: Label \"Da fuori\""), 5000));
             }
         }
 
