@@ -90,15 +90,17 @@ namespace Firebase.Database
                 && n.ToString(CultureInfo.InvariantCulture) == s;
         }
 
-        // Writes valore (null = remove) at percorso, saves the file and notifies the observers.
+        // Writes valore (null = remove) at percorso, saves the file and notifies the observers: all of them when another
+        // program changed the file since this process last saw it.
         internal static void Scrivi(string[] percorso, JToken valore)
         {
-            JToken radice = Imposta(Leggi(), percorso, 0, Pulisci(valore)) ?? new JObject();
             string file = File();
+            bool esterno = visto != null && System.IO.File.Exists(file) && System.IO.File.ReadAllText(file) != visto;
+            JToken radice = Imposta(Leggi(), percorso, 0, Pulisci(valore)) ?? new JObject();
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             visto = radice.ToString(Formatting.Indented);
             System.IO.File.WriteAllText(file, visto);
-            Notifica(percorso);
+            Notifica(esterno ? null : percorso);
         }
 
         // Runs the observers of the paths percorso touches (all of them for null).
