@@ -1,7 +1,7 @@
 // Stand-in for the device's screen (continued): what the screen shows. A view's name is its x:Name, found as the
 // field XamlG (or the page's own code) keeps for it on the page or on a custom view holding it; only named views in
-// the visible tree are listed (and buttons without a name, by their text), with their kind and text or value, list
-// rows by index, and the toolbar items.
+// the visible tree are listed (and buttons and labels without a name, by their text, and views with a renderer), with
+// their kind and text or value (a renderer's drawing), list rows by index with their images, and the toolbar items.
 using System;
 using System.CodeDom.Compiler;
 using System.Collections;
@@ -19,7 +19,9 @@ namespace Xamarin.Forms.Platform.Android
         public static Element FindView(string name)
         {
             var page = VisiblePage;
-            return page == null ? null : NamedViews(page).Where(n => n.Name == name).Select(n => n.View).FirstOrDefault();
+            var found = page == null ? new List<Element>() : NamedViews(page).Where(n => n.Name == name).Select(n => n.View).ToList();
+            // A label without a name is found by its text only where no other view has that name.
+            return found.FirstOrDefault(v => !(v is Label) || UnnamedName(v) != name) ?? found.FirstOrDefault();
         }
 
         static T Find<T>(string name) where T : Element
@@ -66,28 +68,31 @@ namespace Xamarin.Forms.Platform.Android
                 return;
             }
             AddFieldNames(element, names);
-            if (element is View && (names.TryGetValue(element, out string name) || (name = ButtonName(element)) != null))
+            if (element is View && (names.TryGetValue(element, out string name) || (name = UnnamedName(element)) != null))
             {
                 found.Add((name, element));
             }
-            // The rows of lists and carousels are listed with them, by index; a list's header and footer are views.
-            var children = element is ListView list ? new[] { list.HeaderElement, list.FooterElement }.Where(e => e != null)
-                : element is ItemsView ? Enumerable.Empty<Element>()
-                : ((IElementController)element).LogicalChildren;
-            foreach (var child in children)
+            // The rows of lists and carousels are listed with them, by index.
+            foreach (var child in Platform.ShownChildren(element))
             {
                 Walk(child, names, found);
             }
         }
 
         // A button without x:Name is known by what it shows: its text, else its image, else (a bare button laid over
-        // an image) by the handler its tap runs.
-        static string ButtonName(Element element)
+        // an image) by the handler its tap runs. A label is known by its text, a view the platform gave a renderer
+        // (a custom frame) by its kind.
+        static string UnnamedName(Element element)
         {
+            if (element is Label label)
+            {
+                string text = label.Text ?? label.FormattedText?.ToString();
+                return string.IsNullOrEmpty(text) ? null : text;
+            }
             var button = element as Button;
             if (button == null)
             {
-                return null;
+                return element is VisualElement visual && Platform.GetRenderer(visual) != null ? element.GetType().Name : null;
             }
             var clicked = typeof(Button).GetField(nameof(Button.Clicked), BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(button) as Delegate;
             return !string.IsNullOrEmpty(button.Text) ? button.Text : (button.ImageSource as FileImageSource)?.File ?? clicked?.Method.Name;
@@ -134,7 +139,7 @@ namespace Xamarin.Forms.Platform.Android
             var toolbar = ToolbarItems().ToList();
             if (toolbar.Count > 0)
             {
-                text.AppendLine("  toolbar: " + string.Join(" ", toolbar.Select(t => "[" + t.Text + "]")));
+                text.AppendLine("  toolbar: " + string.Join(" ", toolbar.Select(t => "[" + ToolbarName(t) + "]")));
             }
             var sheet = WaitingSheet;
             if (sheet != null)
@@ -143,6 +148,9 @@ namespace Xamarin.Forms.Platform.Android
             }
             return text.ToString();
         }
+
+        // A toolbar item is known by its text, else by its icon.
+        static string ToolbarName(ToolbarItem item) => string.IsNullOrEmpty(item.Text) ? (item.IconImageSource as FileImageSource)?.File : item.Text;
 
         static string Title(Page page)
         {
@@ -220,6 +228,9 @@ namespace Xamarin.Forms.Platform.Android
                 case ActivityIndicator indicator:
                     value = indicator.IsRunning ? "running" : "stopped";
                     break;
+                case VisualElement visual when Platform.GetRenderer(visual) != null:
+                    value = "(" + Drawing(visual) + ")";
+                    break;
                 default:
                     value = Chart(element);
                     break;
@@ -236,6 +247,17 @@ namespace Xamarin.Forms.Platform.Android
                 }
             }
             return string.IsNullOrEmpty(value) ? kind : kind + " " + value;
+        }
+
+        // What the view's renderer draws on a recording canvas of the view's size, but for strokes in a transparent
+        // colour, which leave no mark.
+        static string Drawing(VisualElement view)
+        {
+            double density = Device.Info.ScalingFactor;
+            var canvas = new global::Android.Graphics.Canvas((int)(Math.Max(0, view.Width) * density), (int)(Math.Max(0, view.Height) * density));
+            Platform.GetRenderer(view).Draw(canvas);
+            var marks = canvas.Draws.Where(d => d.Color.A > 0).Select(d => $"rounded rect {d.Color}, stroke {d.StrokeWidth}, radius {d.Rx}");
+            return marks.Any() ? string.Join("; ", marks) : "nothing drawn";
         }
 
         static string Quote(string text) => "\"" + text + "\"";
@@ -277,7 +299,8 @@ namespace Xamarin.Forms.Platform.Android
             }
             else if (cell is ViewCell viewCell && viewCell.View != null)
             {
-                text = Labels(viewCell.View);
+                var files = new List<string>();
+                text = Labels(viewCell.View, files) + string.Concat(files.Select(f => $" ({f})"));
             }
             return string.IsNullOrEmpty(text) ? cell.BindingContext?.ToString() : text;
         }
@@ -304,14 +327,15 @@ namespace Xamarin.Forms.Platform.Android
             return string.IsNullOrEmpty(text) ? item?.ToString() : text;
         }
 
-        static string Labels(Element element)
+        // The texts of the visible labels; with files, also the files of the visible images.
+        static string Labels(Element element, List<string> files = null)
         {
             var texts = new List<string>();
-            CollectLabels(element, texts);
+            CollectLabels(element, texts, files);
             return string.Join(" | ", texts);
         }
 
-        static void CollectLabels(Element element, List<string> texts)
+        static void CollectLabels(Element element, List<string> texts, List<string> files)
         {
             if (element is VisualElement visual && !visual.IsVisible)
             {
@@ -325,9 +349,13 @@ namespace Xamarin.Forms.Platform.Android
                     texts.Add(text);
                 }
             }
+            else if (element is Image image && image.Source is FileImageSource file && files != null)
+            {
+                files.Add(file.File);
+            }
             foreach (var child in ((IElementController)element).LogicalChildren)
             {
-                CollectLabels(child, texts);
+                CollectLabels(child, texts, files);
             }
         }
 

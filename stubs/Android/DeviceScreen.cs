@@ -330,6 +330,18 @@ namespace Xamarin.Forms.Platform.Android
                         control.SelectedSegment = index;
                         break;
                     }
+                case "refresh":
+                    {
+                        // A finger's pull: Android's list takes it while pull to refresh is on and allowed and the list
+                        // is not refreshing already, and has the list send Refreshing (its event, then its command).
+                        var list = Find<ListView>(command.Trim());
+                        if (!list.IsPullToRefreshEnabled || !list.RefreshAllowed || list.IsRefreshing)
+                        {
+                            throw new CommandException($"{command.Trim()} cannot be pulled to refresh now");
+                        }
+                        ((IListViewController)list).SendRefreshing();
+                        break;
+                    }
                 case "back":
                     Back();
                     break;
@@ -369,13 +381,13 @@ namespace Xamarin.Forms.Platform.Android
                         break;
                     }
                 default:
-                    throw new CommandException($"unknown command '{verb}' (tap, type, toggle, pick, date, time, select, segment, back, answer, menu, scan, screen, quit)");
+                    throw new CommandException($"unknown command '{verb}' (tap, type, toggle, pick, date, time, select, segment, refresh, back, answer, menu, scan, screen, quit)");
             }
         }
 
         static void Tap(string name)
         {
-            var item = ToolbarItems().FirstOrDefault(t => t.Text == name) ?? FindView(name) as ToolbarItem;
+            var item = ToolbarItems().FirstOrDefault(t => ToolbarName(t) == name) ?? FindView(name) as ToolbarItem;
             if (item != null)
             {
                 ((IMenuItemController)item).Activate();

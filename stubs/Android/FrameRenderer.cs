@@ -1,7 +1,11 @@
 // Stand-in for Xamarin.Forms.Platform.Android's FrameRenderer, ElementChangedEventArgs, ColorExtensions.ToAndroid and
 // Xamarin.Forms.ExportRendererAttribute: a renderer is an Android View for one element; drawing it hands a Canvas to
-// its OnDraw. The renderer of an element is the one the [assembly: ExportRenderer] attributes register.
+// its OnDraw. The renderer of an element is the one the [assembly: ExportRenderer] attributes register; as Android's
+// platform does, each visible view of a page being shown gets its renderer once.
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
 using Android.Content;
 using Xamarin.Forms.Internals;
 
@@ -62,9 +66,40 @@ namespace Xamarin.Forms.Platform.Android
 
     public static partial class Platform
     {
+        static readonly ConditionalWeakTable<VisualElement, global::Android.Views.View> renderers = new ConditionalWeakTable<VisualElement, global::Android.Views.View>();
+
+        // The renderer the platform gave this view, or null.
+        public static global::Android.Views.View GetRenderer(VisualElement element) => renderers.TryGetValue(element, out var renderer) ? renderer : null;
+
+        // The views an element shows: a list's header and footer (its rows are cells), nothing of a carousel (its
+        // items are templates), else its logical children.
+        internal static IEnumerable<Element> ShownChildren(Element element) =>
+            element is ListView list ? new[] { list.HeaderElement, list.FooterElement }.Where(e => e != null)
+            : element is ItemsView ? Enumerable.Empty<Element>()
+            : ((IElementController)element).LogicalChildren;
+
+        static void GiveRenderers(Element element)
+        {
+            if (element is VisualElement visual)
+            {
+                if (!visual.IsVisible)
+                {
+                    return;
+                }
+                if (GetRenderer(visual) == null && CreateRendererFor(visual) is global::Android.Views.View renderer)
+                {
+                    renderers.Add(visual, renderer);
+                }
+            }
+            foreach (var child in ShownChildren(element).ToList())
+            {
+                GiveRenderers(child);
+            }
+        }
+
         // The renderer the registrar gives for this element's type, made with the activity as its Context and given
         // the element; null when no renderer is registered for it.
-        public static global::Android.Views.View CreateRendererFor(VisualElement element)
+        static global::Android.Views.View CreateRendererFor(VisualElement element)
         {
             Type type = Registrar.Registered.GetHandlerType(element.GetType());
             if (type == null)

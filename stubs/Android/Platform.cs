@@ -1,7 +1,7 @@
 // Stand-in for the page presentation of Xamarin.Forms.Platform.Android (Platform): shows the application's MainPage
-// and its modal stack as Android does. Shown pages are platform-enabled and get Appearing/Disappearing as MainPage,
-// navigation stacks, a MasterDetailPage's Detail and IsPresented, and modal pages change. Popups show themselves
-// (Rg.Plugins.Popup stand-in) over the visible page.
+// and its modal stack as Android does. Shown pages are platform-enabled, their visible views get their renderers
+// (FrameRenderer.cs), and they get Appearing/Disappearing as MainPage, navigation stacks, a MasterDetailPage's Detail
+// and IsPresented, and modal pages change. Popups show themselves (Rg.Plugins.Popup stand-in) over the visible page.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -144,6 +144,7 @@ namespace Xamarin.Forms.Platform.Android
                     shown.Add(page);
                     page.IsPlatformEnabled = true;
                     ShowCarousels(page);
+                    GiveRenderers(page);
                     page.SendAppearing();
                     if (dirty)
                     {

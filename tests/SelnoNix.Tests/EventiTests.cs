@@ -58,8 +58,7 @@ namespace SelnoNix.Tests
                 Assert.Contains("| Vecchia | Club |", t.Esegui("screen"));
 
                 t.Scrivi("Eventi/EV4", Dati.Evento("Nuova", -48, -40));
-                DeviceScreen.RunOnMainThread(() => lista.BeginRefresh());
-                Assert.Contains("Nuova | Club", t.Esegui("screen"));
+                Assert.Contains("Nuova | Club", t.Esegui("refresh lista_eventi"));
                 Assert.False(lista.IsRefreshing);
 
                 Assert.Contains("== Nuova [PaginaEvento]", t.Esegui("select lista_eventi 0"));
@@ -204,9 +203,7 @@ namespace SelnoNix.Tests
                 Assert.Contains("toolbar: [2/100]", t.Esegui("back", "select listaParametri 5"));
                 t.Scrivi("Utenti/U2", JObject.FromObject(new { Nome = "Dora", Cognome = "Verdi", Citta = "Milano", ImmagineProfilo = "https://img.example/u2.jpg" }));
                 t.Scrivi("Prevendita/EV1/k2", "U2");
-                var lista = t.Vista<ListView>("listaPartecipanti");
-                DeviceScreen.RunOnMainThread(() => lista.BeginRefresh());
-                Assert.Contains("[1] Dora | Verdi", t.Esegui("screen"));
+                Assert.Contains("[1] Dora | Verdi", t.Esegui("refresh listaPartecipanti"));
                 string utente = t.Esegui("select listaPartecipanti 1");
                 Assert.Contains("NomeUtente: Label \"Dora Verdi\"", utente);
                 Assert.Contains("CittaUtente: Label \"Milano\"", utente);

@@ -25,11 +25,7 @@ namespace SelnoNix.Tests
             telefono.Esegui("menu", "select listView 1", "select LocaliList 0", "select listaParametri 2");
 
         // The user pulls the list down.
-        static string Ricarica(Telefono telefono)
-        {
-            ((IListViewController)telefono.Vista<ListView>("listaDipendenti")).SendRefreshing();
-            return telefono.Esegui("screen");
-        }
+        static string Ricarica(Telefono telefono) => telefono.Esegui("refresh listaDipendenti");
 
         [Fact]
         public void ListaDipendentiMostraIDueSegmentiSiRicaricaEApreIlProfilo()

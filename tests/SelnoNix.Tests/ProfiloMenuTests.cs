@@ -1,6 +1,4 @@
 using System.IO;
-using System.Linq;
-using Android.Graphics;
 using Newtonsoft.Json.Linq;
 using Plugin.FirebasePushNotification;
 using SelnoNix.Droid;
@@ -180,16 +178,9 @@ namespace SelnoNix.Tests
         {
             using (var telefono = Proprietaria())
             {
-                telefono.Esegui("select lista_eventi 0");
-                var giallo = telefono.Vista<StackLayout>("Layout_Avvertenza").Children.OfType<Frame_AvvertenzaGiallo>().Single();
-                foreach (Frame cornice in new Frame[] { telefono.Vista<MyFrame>("frame_data"), giallo })
-                {
-                    var renderer = (FrameRenderer)Platform.CreateRendererFor(cornice);
-                    Assert.IsType(cornice is MyFrame ? typeof(MyFrameRenderer) : typeof(FrameGialloRenderer), renderer);
-                    var tela = new Canvas(200, 80);
-                    renderer.Draw(tela);
-                    Assert.Equal(3, tela.Draws.Count);
-                }
+                string schermo = telefono.Esegui("select lista_eventi 0");
+                Assert.Contains("frame_data: MyFrame (rounded rect #FFF5F5F5, stroke 3, radius 12)", schermo);
+                Assert.Contains("Frame_AvvertenzaGiallo: Frame_AvvertenzaGiallo (rounded rect #FFCCCC00, stroke 5, radius 10)", schermo);
             }
         }
     }

@@ -45,7 +45,7 @@ namespace SelnoNix.Tests
 
                 telefono.Esegui("segment SegmentControl 0");
                 telefono.Scrivi("Eventi/EV4", Dati.Evento("Ieri", -30, -24));
-                telefono.Vista<ListView>("listaParametri").BeginRefresh();
+                telefono.Esegui("refresh listaParametri");
                 Assert.Equal(new[] { "Ieri", "Vecchia" }, Eventi(telefono));
             }
         }
