@@ -35,10 +35,18 @@ namespace Firebase.Database
 
         internal static JToken Leggi()
         {
+            return Radice(Testo());
+        }
+
+        // The file's text, null when there is no file.
+        static string Testo()
+        {
             string file = File();
-            if (!System.IO.File.Exists(file))
-                return new JObject();
-            string testo = System.IO.File.ReadAllText(file);
+            return System.IO.File.Exists(file) ? System.IO.File.ReadAllText(file) : null;
+        }
+
+        static JToken Radice(string testo)
+        {
             return string.IsNullOrWhiteSpace(testo) ? new JObject() : Parse(testo);
         }
 
@@ -94,9 +102,10 @@ namespace Firebase.Database
         // program changed the file since this process last saw it.
         internal static void Scrivi(string[] percorso, JToken valore)
         {
+            string testo = Testo();
+            bool esterno = visto != null && testo != null && testo != visto;
+            JToken radice = Imposta(Radice(testo), percorso, 0, Pulisci(valore)) ?? new JObject();
             string file = File();
-            bool esterno = visto != null && System.IO.File.Exists(file) && System.IO.File.ReadAllText(file) != visto;
-            JToken radice = Imposta(Leggi(), percorso, 0, Pulisci(valore)) ?? new JObject();
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             visto = radice.ToString(Formatting.Indented);
             System.IO.File.WriteAllText(file, visto);
@@ -144,8 +153,7 @@ namespace Firebase.Database
 
         static void Esterno()
         {
-            string file = File();
-            string testo = System.IO.File.Exists(file) ? System.IO.File.ReadAllText(file) : null;
+            string testo = Testo();
             if (testo == visto)
                 return;
             visto = testo;
