@@ -87,6 +87,21 @@ namespace SelnoNix.Tests
             }
         }
 
+        // A failure that is not the sign-in service's answer (its accounts cannot be read) has an
+        // alert too, and the loading popup closes.
+        [Fact]
+        public void UnGuastoDuranteLAccessoAvvisaEChiudeIlCaricamento()
+        {
+            using (var t = new Telefono(Dati.Base(), Dati.Proprietario))
+            {
+                File.WriteAllText(t.Percorso("accounts.json"), "[rotto");
+                t.Avvia();
+                t.Accedi("ada@club.it", "password1");
+                Assert.Contains("Riprova più tardi", t.Avviso);
+                Assert.IsType<MainPage>(t.Pagina);
+            }
+        }
+
         [Fact]
         public void LeCredenzialiSalvateAccedonoAllaPartenza()
         {

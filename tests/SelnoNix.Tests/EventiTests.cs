@@ -72,6 +72,7 @@ namespace SelnoNix.Tests
                 Assert.Contains("[4] Lista | 3\n     [5] Prevendita | 2/100\n     [6] Tavoli | 1/10\n     [7] Modifica", party);
                 Assert.DoesNotContain("Elimina", party);
                 Assert.Contains("Layout_Avvertenza", party);
+                Assert.Equal(8 * 45, t.Vista<ListView>("listaParametri").HeightRequest);
                 Assert.Contains("GiornoInizioEvento: Label \"" + DateTimeOffset.FromUnixTimeSeconds((long)t.Database["Eventi"]["EV1"]["InizioEvento"]).LocalDateTime.ToString("dd"), party);
                 string vecchia = t.Esegui("back", "segment SegmentControl 1", "select lista_eventi 0");
                 Assert.Contains("7 rows", vecchia);
@@ -127,11 +128,27 @@ namespace SelnoNix.Tests
             }
         }
 
+        // A cover that cannot be uploaded leaves the event unsaved and the form open.
+        [Fact]
+        public void UnaCopertinaNonCaricataNonSalvaLEvento()
+        {
+            using (var t = Accesso())
+            {
+                t.Foto();
+                File.WriteAllText(t.Percorso("storage"), "");
+                t.Esegui(Modulo);
+                t.Esegui("tap BottoneImmagine", "answer Libreria", "tap Crea");
+                Assert.Equal("Si e' verificato un errore caricando la foto, riprova piu' tardi", DeviceScreen.Dialogs.Last().Message);
+                Assert.Null(Nuovo(t));
+                Assert.IsType<FormNuovoEvento>(t.Pagina);
+            }
+        }
+
         [Theory]
         [InlineData("", "Lista", 0)]
         [InlineData("toggle SwitchPrevendita|type NumeroPrevendite 10", "Lista+Prevendita", 0)]
-        [InlineData("toggle SwitchTavoli|type NumeroTavoli 3", "Lista+Tavolo", 0)]
-        [InlineData("toggle SwitchPrevendita|type NumeroPrevendite 10|toggle SwitchTavoli|type NumeroTavoli 3", "Lista+Prevendita+Tavolo", 0)]
+        [InlineData("toggle SwitchTavoli|type NumeroTavoli 3|type PrezzoTavoli 50", "Lista+Tavolo", 0)]
+        [InlineData("toggle SwitchPrevendita|type NumeroPrevendite 10|toggle SwitchTavoli|type NumeroTavoli 3|type PrezzoTavoli 50", "Lista+Prevendita+Tavolo", 0)]
         [InlineData("toggle SwitchPrevendita|toggle SwitchTavoli|toggle SwitchGratuito", "Lista", 0)]
         [InlineData("toggle SwitchPrevendita|toggle SwitchTavoli|toggle SwitchRestrizioni|type StepperEta 21", "Lista", 21)]
         public void GliInterruttoriDannoIlTipoELEtaScelta(string interruttori, string tipo, int eta)
@@ -156,7 +173,10 @@ namespace SelnoNix.Tests
         [InlineData("date DataInizioEvento {oggi}|time OrarioInizio 00:00", "Inserisci una data/ora di Inizio evento maggiore di quella corrente")]
         [InlineData("type PrezzoBiglietto 0.2", "Un evento non gratuito deve avere un prezzo!")]
         [InlineData("toggle SwitchPrevendita", "Devi specificare un numero di prevendite!")]
+        [InlineData("toggle SwitchPrevendita|type NumeroPrevendite 2.5", "Devi specificare un numero di prevendite!")]
         [InlineData("toggle SwitchTavoli", "Inserisci un numero di tavoli valido.")]
+        [InlineData("toggle SwitchTavoli|type NumeroTavoli 3", "Inserisci un prezzo dei tavoli valido.")]
+        [InlineData("type NomeEvento ", "L'evento deve avere un nome.")]
         public void UnEventoNonValidoMostraIlMotivoENonVieneScritto(string comandi, string avviso)
         {
             using (var t = Accesso())

@@ -224,6 +224,7 @@ namespace SelnoNix.Tests
         [Theory]
         [InlineData("tap Salva", "Salva Locale|Il Locale deve avere una copertina!|Il Locale deve avere un indirizzo.|Il Locale deve avere una posizione(localizzalo con l'apposito pulsante).")]
         [InlineData(Completo + ";type nome_locale_entry ;type descrizione ;tap Salva", "Salva Locale|Il Locale deve avere un nome.|Il Locale deve avere una descrizione.")]
+        [InlineData(Completo + ";fuoco descrizione;type descrizione ;sfuoco descrizione;tap Salva", "Salva Locale|Il Locale deve avere una descrizione.")]
         [InlineData(Completo + ";answer no;tap Salva", "Salva Locale")]
         [InlineData("type via_entry Via Po 3;tap btn_localizza", "Devi inserire una via ed una città per localizzare il Locale!")]
         [InlineData("pick picker_regioni Piemonte;pick picker_provincia Asti;type via_entry Via Po 3;type cap_entry 14100;tap btn_localizza", "Non è stato possibile localizzare il Locale.")]
@@ -233,7 +234,16 @@ namespace SelnoNix.Tests
             {
                 telefono.Esegui("tap Aggiungi");
                 int prima = DeviceScreen.Dialogs.Count;
-                telefono.Esegui(comandi.Split(';'));
+                foreach (string comando in comandi.Split(';'))
+                {
+                    // "fuoco X" / "sfuoco X": the keyboard's focus moves onto X or off it, as its renderer reports.
+                    if (comando.Split(' ')[0].EndsWith("fuoco"))
+                        DeviceScreen.RunOnMainThread(() => ((IElementController)telefono.Vista<VisualElement>(comando.Split(' ')[1])).SetValueFromRenderer(
+                            (BindablePropertyKey)typeof(VisualElement).GetField("IsFocusedPropertyKey", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null),
+                            comando.StartsWith("fuoco")));
+                    else
+                        telefono.Esegui(comando);
+                }
                 Assert.Equal(avvisi, string.Join("|", DeviceScreen.Dialogs.Skip(prima).Where(d => d.Kind == "alert").Select(d => d.Title == "Salva Locale" ? d.Title : d.Message)));
                 Assert.Single(telefono.Database["Locali"]);
                 Assert.IsType<NewModificaLocale>(telefono.Pagina);

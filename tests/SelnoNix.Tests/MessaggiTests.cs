@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
+using Firebase.Database;
 using Newtonsoft.Json.Linq;
 using SelnoNix.Firebase;
 using SelnoNix.Messaggistica;
@@ -89,6 +91,26 @@ namespace SelnoNix.Tests
                 schermo = telefono.Esegui("screen");
                 Assert.Matches($"lista_messaggi: ListView 2 rows\n     \\[0\\] {secondo} .*\n     \\[1\\] {primo} ", schermo);
                 Assert.Null(DeviceScreen.LastError);
+            }
+        }
+
+        // The live feeds the app holds open on a path of the database.
+        static int Ascolti(string percorso) =>
+            ((System.Collections.IEnumerable)typeof(FirebaseClient).Assembly.GetType("Firebase.Database.Albero").GetField("Osservatori", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
+            .Cast<object>().Count(o => string.Join("/", (string[])o.GetType().GetField("Percorso", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o)) == percorso);
+
+        // The list listens to its feed once, also when it is shown again after a chat.
+        [Fact]
+        public void LaListaAscoltaIMessaggiUnaVoltaSola()
+        {
+            using (var telefono = Telefono())
+            {
+                telefono.Accedi("ada@club.it", "password1");
+                int prima = Ascolti("Messaggi/OWN1");
+                telefono.Esegui("menu", "select listView 4");
+                Assert.Equal(prima + 1, Ascolti("Messaggi/OWN1"));
+                telefono.Esegui("select lista_messaggi 0", "back");
+                Assert.Equal(prima + 1, Ascolti("Messaggi/OWN1"));
             }
         }
 
@@ -189,6 +211,8 @@ namespace SelnoNix.Tests
                 schermo = telefono.Esegui("select lista_rubrica 0");
                 Assert.Equal("Ada Rossi", telefono.Pagina.Title);
                 Assert.Contains("LabelTesto: Label \"Turno ok?\"", schermo);
+                // Opened again, from the cached list, each owner is still there once.
+                Assert.Contains("lista_rubrica: ListView 1 rows\n", telefono.Esegui("back", "back", "tap Nuovo"));
             }
         }
 

@@ -44,6 +44,12 @@ namespace SelnoNix.Tests
                 Assert.Contains("[1] Dino | Verdi", schermo);
                 Assert.False(telefono.Vista<ListView>("listaDipendenti").IsRefreshing);
 
+                // A refresh whose download fails says so and stops spinning.
+                telefono.Scrivi("Pr/LOC1", "rotto");
+                Ricarica(telefono);
+                Assert.Contains("Controlla la connessione", telefono.Avviso);
+                Assert.False(telefono.Vista<ListView>("listaDipendenti").IsRefreshing);
+
                 schermo = telefono.Esegui("select listaDipendenti 1", "answer Anteprima");
                 Assert.IsType<PaginaUtente>(telefono.Pagina);
                 Assert.Contains("NomeUtente: Label \"Dino Verdi\"", schermo);

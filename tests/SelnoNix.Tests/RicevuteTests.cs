@@ -97,6 +97,16 @@ namespace SelnoNix.Tests
             }
         }
 
+        // A free event pays its free-entry rate (Dati.Base: 0.5 up to 50 guests) for each guest.
+        [Fact]
+        public void UnEventoGratuitoPagaLaTariffaPerOgniOspite()
+        {
+            var evento = Dati.Evento("Serata", -30, -24, "Lista");
+            evento["Prezzo"] = 0.0;
+            var tassi = JObject.Parse(Dati.Base())["TassiCambio"].ToObject<Dictionary<string, double>>();
+            Assert.Equal("% Lista|3|1,50 €; Totale||1,50 €", Righe(UtilityRicevute.generaVociRicevuta(evento.ToObject<OggettoEvento>(), tassi)));
+        }
+
         // Rates of Dati.Base; Prezzo 15, PrezzoTavolo 200. Tiers: up to 50 / 51-99 / from 100 (Lista, Prevendita), up to 5 / 6-9 / from 10 tables (TP, TA: TA only when paid at the venue).
         [Theory]
         [InlineData("Lista", 3, 0, 0, 0, true, "% Lista|3|2,25 €; Totale||2,25 €")]

@@ -70,12 +70,17 @@ namespace SelnoNix.Tests
             }
         }
 
-        [Fact]
-        public void IlCollaboratoreVicinoAlLocaleApreLoScanner()
+        // Near the venue, or standing right at it.
+        [Theory]
+        [InlineData(45.07, 7.68, "45.071,7.681")]
+        [InlineData(46.92, 16.32, "46.92,16.32")]
+        public void IlCollaboratoreVicinoAlLocaleApreLoScanner(double latitudine, double longitudine, string posizione)
         {
             using (var telefono = Telefono())
             {
-                ApriScanner(telefono);
+                telefono.Scrivi("Locali/LOC1/Latitudine", latitudine);
+                telefono.Scrivi("Locali/LOC1/Longitudine", longitudine);
+                ApriScanner(telefono, posizione);
                 Assert.IsType<PaginaScanner>(telefono.Pagina);
                 Assert.Empty(DeviceScreen.Dialogs);
             }

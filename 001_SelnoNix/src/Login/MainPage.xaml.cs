@@ -69,8 +69,8 @@ namespace SelnoNix.Login
             try
             {
                 // The loading popup stays up for the whole attempt. The error branch removes it
-                // after the alert, and identificaUtenteAsync removes it on its collaborator and
-                // no-role paths.
+                // after the alert, identificaUtenteAsync removes it on its collaborator and
+                // no-role paths, and the owner's EventView closes it when it is built.
                 await Navigation.PushPopupAsync(new Popup.Loading_indicator());            
 
                 var authProvider = new FirebaseAuthProvider(new FirebaseConfig("YOUR_FIREBASE_API_KEY"));
@@ -92,8 +92,8 @@ namespace SelnoNix.Login
             }
             catch (Exception ex)
             {
-                // Only Firebase authentication failures get an alert and have the popup dismissed
-                // here. Any other exception just returns false.
+                // Firebase authentication failures get an alert for their reason, any other
+                // exception a general one; the popup is dismissed in both cases.
                 if(ex is FirebaseAuthException)
                 {
                     FirebaseAuthException error = ex as FirebaseAuthException;
@@ -159,10 +159,12 @@ namespace SelnoNix.Login
                                 break;
                             }
                     }
-
-                    // The popup is dismissed only after the alert has been closed.
-                    await Navigation.PopPopupAsync();
                 }
+                else
+                    await Application.Current.MainPage.DisplayAlert("Errore", "Riprova più tardi", "Ok");
+
+                // The popup is dismissed only after the alert has been closed.
+                await Navigation.PopPopupAsync();
 
                 return false;
             }                          

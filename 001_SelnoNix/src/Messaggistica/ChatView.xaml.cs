@@ -22,7 +22,8 @@ namespace SelnoNix.Messaggistica
         private OggettoConversazione ConversazioneCorrente;
         /// <summary>
         /// Exactly one of proprietario or collaboratore is expected, and it decides PrimaryID.
-        /// conversazione may be null when a new chat is started. AltroUtente is the other party.
+        /// conversazione may be null when a new chat is started; an empty one with the other party
+        /// is then made for it. AltroUtente is the other party.
         /// </summary>
         public ChatView(OggettoConversazione conversazione, OggettoProprietario proprietario, OggettoCollaboratore collaboratore, object AltroUtente)
         {
@@ -62,6 +63,8 @@ namespace SelnoNix.Messaggistica
                 PrimaryID = collaboratore.ID;
                 DeterminaUtente(AltroUtente);
             }
+            if (ConversazioneCorrente == null)
+                ConversazioneCorrente = new OggettoConversazione() { Mittente = AltroID };
             if (conversazione != null)
             {
                 foreach (var celle in messaggiChat)
@@ -125,6 +128,7 @@ namespace SelnoNix.Messaggistica
             }
             catch (Exception excep)
             {
+                Application.Current.MainPage.DisplayAlert("Errore", "Non è stato possibile ricevere i nuovi messaggi. Controlla la connessione e riapri la chat.", "OK");
             }
         }
 

@@ -26,7 +26,8 @@ namespace SelnoNix.Messaggistica
         /*
          * Contatori
          */
-        private static bool prima = true;
+        private bool prima = true;
+        private bool handler_attivo = false;
         private OggettoProprietario corr_p = null;
         private OggettoCollaboratore corr_c = null;
 
@@ -50,6 +51,7 @@ namespace SelnoNix.Messaggistica
             // La pagina viene sempre distrutta e ricaricata
             if (!prima)
                 controllaMemoria();
+            prima = false;
         }
 
         /*
@@ -57,9 +59,8 @@ namespace SelnoNix.Messaggistica
          */
         public MessagesView(OggettoProprietario input)
         {
-            // The flag is static and shared by every instance, so after the first construction
-            // OnAppearing reloads on every return to this page.
-            prima = false;
+            // The constructor loads the list, so OnAppearing reloads only on every return to this
+            // page, after its first appearance.
             corr_p = input;
             InitializeComponent();
             Title = "Messaggi";
@@ -79,7 +80,6 @@ namespace SelnoNix.Messaggistica
 
         public MessagesView(OggettoCollaboratore input)
         {
-            prima = false;
             corr_c = input;
             InitializeComponent();
             Title = "Messaggi";
@@ -116,6 +116,10 @@ namespace SelnoNix.Messaggistica
                 // handler is attached.
                 return;
             }
+            // One live handler per page: later list rebuilds reuse it.
+            if (handler_attivo)
+                return;
+            handler_attivo = true;
             //Lista di tutti i messaggi di sistema per l'id corrente
             FunzioniFirebase.client.Child("Messaggi")
             .Child(id).AsObservable<object>().AsObservableCollection()
@@ -247,9 +251,8 @@ namespace SelnoNix.Messaggistica
             lista_messaggi.ItemsSource = sort;
 
 
-            // Every call attaches one more live handler, and the list is built again after each
-            // download, so the same feed can be observed more than once; the hash set stops
-            // repeated adds.
+            // Only the first call attaches the live handler, though the list is built again after
+            // each download; the hash set stops repeated adds.
             InizializzaHandler();
         }
 

@@ -103,27 +103,33 @@ namespace SelnoNix.Messaggistica
 
             if (listaLocali.Count == 0)
             {
-                // Pops popups even when none was pushed (cached path); this call sits outside any
-                // try block.
-                await Navigation.PopAllPopupAsync(true);
+                // Pops popups even when none was pushed (cached path), so a failure is ignored.
+                try
+                {
+                    await Navigation.PopAllPopupAsync(true);
+                }
+                catch (Exception)
+                {
+
+                }
                 return;
             }
 
             foreach (OggettoLocale l in listaLocali)
             {
                 OggettoProprietario prop = await FunzioniFirebase.GetProprietario(l.Proprietario);
-                // Contains relies on OggettoProprietario equality, so an owner of several venues
-                // is added once only if that type compares by value.
-                if (!prop_contattabili.Contains(prop))
+                // Owners are matched by ID, so an owner of several venues, or one already in the
+                // cached list, is added once; an owner not found is left out.
+                if (prop != null && !prop_contattabili.Exists(item => item.ID.Equals(prop.ID)))
                 {
                     prop_contattabili.Add(prop);
                 }
             }
 
             // The list is saved only after every owner is fetched, so a cache hit always holds a
-            // complete list.
+            // complete list. A copy is shown, since the cached list may be the one already bound.
             Funzioni.salvaOggettoMemoria(Funzioni.RUBRICA_COLLABORATORE, prop_contattabili);
-            lista_rubrica.ItemsSource = prop_contattabili;
+            lista_rubrica.ItemsSource = prop_contattabili.ToList();
 
             try
             {
@@ -212,6 +218,9 @@ namespace SelnoNix.Messaggistica
             // apri chat
             //analizza il tipo di oggetto selezionato
             string IDobj = null;
+            // A cleared selection has no contact to open.
+            if (e.SelectedItem == null)
+                return;
             var AltroUtente = e.SelectedItem;
             var type = AltroUtente.GetType();
 

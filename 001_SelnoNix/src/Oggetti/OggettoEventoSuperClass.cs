@@ -127,9 +127,9 @@ namespace SelnoNix.Oggetti
                 string new_loc = est.Locale;
                 string new_name = est.NomeEvento;
                 long new_inizio = est.InizioEvento;
-                // Locale has no default, so an instance whose Locale was never set throws here
-                // instead of returning false.
-                if (Locale.Equals(new_loc))
+                // Locale has no default, so an instance whose Locale was never set matches only
+                // another without one.
+                if (String.Equals(Locale, new_loc))
                 {
                     // NomeEvento must be non-null on this side; the constructor gives it an empty
                     // string.
@@ -153,9 +153,9 @@ namespace SelnoNix.Oggetti
         public override int GetHashCode()
         {
             // Built from the same three fields as Equals, so equal events hash alike. The sum can
-            // wrap on overflow, which is harmless for a hash. Throws if Locale or NomeEvento is
-            // null.
-            return Locale.GetHashCode() + NomeEvento.GetHashCode() + (InizioEvento.GetHashCode());
+            // wrap on overflow, which is harmless for a hash. Throws if NomeEvento is null; a null
+            // Locale counts as 0.
+            return (Locale?.GetHashCode() ?? 0) + NomeEvento.GetHashCode() + (InizioEvento.GetHashCode());
         }
 
         public override string ToString()

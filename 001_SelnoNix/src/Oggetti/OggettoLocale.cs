@@ -45,7 +45,7 @@ namespace SelnoNix.Oggetti
                     return Xamarin.Forms.Color.Green;
                 }
                 // Disabled venues are shown in a red built from the integer values 225, 0, 0.
-                return new Xamarin.Forms.Color(225, 0, 0);
+                return Xamarin.Forms.Color.FromRgb(225, 0, 0);
             }
         }
 

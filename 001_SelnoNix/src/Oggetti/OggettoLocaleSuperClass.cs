@@ -116,16 +116,16 @@ namespace SelnoNix.Oggetti
         }
 
         /// <summary>
-        /// Two venues are equal when owner, name and address all match; a null Proprietario, Nome
-        /// or Indirizzo on this object throws, as does a non-venue argument.
+        /// Two venues are equal when owner, name and address all match, null fields included; a
+        /// non-venue argument is never equal.
         /// </summary>
         public override bool  Equals(Object obj)
         {
-            if (obj == null) return false;
+            if (!(obj is OggettoLocaleSuperClass)) return false;
             OggettoLocaleSuperClass oggettoLocale = obj as OggettoLocaleSuperClass;
-            if (Proprietario.Equals(oggettoLocale.Proprietario))
+            if (String.Equals(Proprietario, oggettoLocale.Proprietario))
             {
-                if (Nome.Equals(oggettoLocale.Nome ) && Indirizzo.Equals(oggettoLocale.Indirizzo))
+                if (String.Equals(Nome, oggettoLocale.Nome ) && String.Equals(Indirizzo, oggettoLocale.Indirizzo))
                 {
                     return true;
                     
@@ -139,8 +139,9 @@ namespace SelnoNix.Oggetti
 
         public override int GetHashCode()
         {
-            // Combines exactly the fields that Equals compares, so equal venues hash alike.
-            return Proprietario.GetHashCode() + Nome.GetHashCode() + Indirizzo.GetHashCode();
+            // Combines exactly the fields that Equals compares, so equal venues hash alike; a null
+            // field counts as 0.
+            return (Proprietario?.GetHashCode() ?? 0) + (Nome?.GetHashCode() ?? 0) + (Indirizzo?.GetHashCode() ?? 0);
         }
 
         public override string ToString()

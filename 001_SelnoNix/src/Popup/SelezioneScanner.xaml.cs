@@ -43,11 +43,12 @@ namespace SelnoNix.Popup
 
             OggettoLocale localeEV = Locali.Find(item => item.IDlocale.Equals(evento.Locale));
 
-            // A missing venue only raises the alert. Flow carries on, and the scanner page still
-            // opens with a null venue.
+            // A missing venue raises the alert and the popup stays open, so no scanner page opens
+            // with a null venue.
             if (localeEV == null)
             {
                 await DisplayAlert("Attenzione", "Locale non trovato", "Indietro");
+                return;
             }
 
             // The popup is closed before any page navigation, so the scanner page is pushed over

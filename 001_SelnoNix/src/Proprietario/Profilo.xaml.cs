@@ -75,13 +75,14 @@ namespace SelnoNix.Proprietario
         private async void mostraCambiamentoProfilo()
         {
             var action = await DisplayActionSheet("Aggiungi un Immagine: Seleziona una fonte.", "Indietro", null, "Camera", "Libreria");
+            profile_img = null;
             if (action == "Camera")
                 profile_img = await Funzioni.apriFotocamera("img_profilo");
             if (action == "Libreria")
                 profile_img = await Funzioni.apriGalleria();
 
             // The photo is kept only when the picker returned a file and it converts to an image;
-            // a cancelled sheet leaves profile_img unchanged.
+            // a cancelled sheet leaves profile_img null, so nothing is uploaded.
             if (profile_img != null && Funzioni.immagineDaStream(profile_img) != null)
             {
                 try
@@ -93,6 +94,7 @@ namespace SelnoNix.Proprietario
                     // after PopPopupAsync, whether or not the upload failed.
                     Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
                     await uploadImmagine(proprietario.ID);
+                    profile_img_filestream.Dispose();
                 }
                 catch (Exception _)
                 {

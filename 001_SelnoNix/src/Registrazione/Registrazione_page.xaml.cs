@@ -122,12 +122,17 @@ namespace SelnoNix.Registrazione
                 {
                     try
                     {
-                        // The stream is kept open for the later upload in uploadImmagine.
+                        // The stream is kept open for the later upload in uploadImmagine; the one
+                        // of an earlier photo is closed.
+                        profile_img_filestream?.Dispose();
                         profile_img_filestream = profile_img.GetStream();
                     }
                     catch (Exception)
                     {
                         await Application.Current.MainPage.DisplayAlert("Errore File", "C'e' un problema con la foto che stai provando a caricare. Riprova con un altra foto.", "OK");
+                        // Without its stream the photo is not kept, so a new one must be picked.
+                        profile_img = null;
+                        return;
                     }
                     anteprima_img.Source = Funzioni.immagineDaStream(profile_img).Source;
                 }
@@ -255,7 +260,11 @@ namespace SelnoNix.Registrazione
                 // Closes the terms popup after any sign-up error, so the user returns to the form.
                 await Navigation.PopAllPopupAsync();
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                await Application.Current.MainPage.DisplayAlert("Errore", "Riprova piu' tardi", "Ok");
+                await Navigation.PopAllPopupAsync();
+            }
         }
 
 

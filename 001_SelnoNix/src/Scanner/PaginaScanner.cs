@@ -185,6 +185,7 @@ namespace SelnoNix.Scanner
                                      await this.DisplayAlert("Biglietto non valido", "Questo biglietto e' gia' stato obliterato", "Ok");
                                  }
                              }
+                             else if (!(exc is IndexOutOfRangeException)) await this.DisplayAlert("Errore", "Non è stato possibile leggere l'utente del biglietto. Controlla la connessione e riprova.", "Ok");
                              await this.Navigation.PopAsync();
                          }
 

@@ -371,9 +371,9 @@ namespace SelnoNix.Utility
         {
             double theta = lon1 - lon2;
             double dist = System.Math.Sin(deg2rad(lat1)) * System.Math.Sin(deg2rad(lat2)) + System.Math.Cos(deg2rad(lat1)) * System.Math.Cos(deg2rad(lat2)) * System.Math.Cos(deg2rad(theta));
-            // Rounding can push the cosine slightly above 1 for identical points, and Acos then
-            // returns NaN.
-            dist = System.Math.Acos(dist);
+            // Rounding can push the cosine slightly above 1 for identical points, so it is capped
+            // at 1 before Acos, which would return NaN.
+            dist = System.Math.Acos(System.Math.Min(dist, 1));
             dist = rad2deg(dist);
             dist = dist * 60 * 1.1515;
             if (unit == 'K')
@@ -558,9 +558,11 @@ namespace SelnoNix.Utility
             List<OggettoRegione> result = new List<OggettoRegione>();
             try
             {
-                JsonReader reader = new JsonTextReader(new StreamReader(typeof(Funzioni).GetTypeInfo().Assembly.GetManifestResourceStream("SelnoNix.FileSupporto.regioni.json")));
-                JsonSerializer serializer = new JsonSerializer();
-                result = serializer.Deserialize<List<OggettoRegione>>(reader);
+                using (JsonReader reader = new JsonTextReader(new StreamReader(typeof(Funzioni).GetTypeInfo().Assembly.GetManifestResourceStream("SelnoNix.FileSupporto.regioni.json"))))
+                {
+                    JsonSerializer serializer = new JsonSerializer();
+                    result = serializer.Deserialize<List<OggettoRegione>>(reader);
+                }
             }
             catch (System.Exception)
             {
@@ -578,9 +580,11 @@ namespace SelnoNix.Utility
             List<OggettoProvincia> result = new List<OggettoProvincia>();
             try
             {
-                JsonReader reader = new JsonTextReader(new StreamReader(typeof(Funzioni).GetTypeInfo().Assembly.GetManifestResourceStream("SelnoNix.FileSupporto.comuni.json")));
-                JsonSerializer serializer = new JsonSerializer();
-                result = serializer.Deserialize<List<OggettoProvincia>>(reader);
+                using (JsonReader reader = new JsonTextReader(new StreamReader(typeof(Funzioni).GetTypeInfo().Assembly.GetManifestResourceStream("SelnoNix.FileSupporto.comuni.json"))))
+                {
+                    JsonSerializer serializer = new JsonSerializer();
+                    result = serializer.Deserialize<List<OggettoProvincia>>(reader);
+                }
             }
             catch (System.Exception)
             {

@@ -76,7 +76,9 @@ namespace SelnoNix.Utility
 					tassoLista = tassi["TassoGratuito200"];
 				}
 
-				return input.nLista * (input.Prezzo * tassoLista);
+				// A free event has no price to take a percentage of, so its rate is an amount
+				// per guest.
+				return input.nLista * tassoLista;
 			}
 
 			if (input.nLista <= 50)

@@ -232,8 +232,8 @@ namespace SelnoNix.Proprietario.Eventi
                 OggettoLocale OL = null;
                 OL = Funzioni.localeDaID(myitem.Locale, locali_proprietario);
 
-                // Events whose venue cannot be resolved cannot be opened. The return leaves the
-                // row selected, so tapping it again raises no new ItemSelected.
+                // Events whose venue cannot be resolved cannot be opened. The row is deselected
+                // before the return, so tapping it again shows the alert again.
                 if (OL != null)
                 {
                     NavigationPage Np = new NavigationPage(new PaginaEvento(myitem, OL))
@@ -247,6 +247,7 @@ namespace SelnoNix.Proprietario.Eventi
                 }
                 else {
                     await DisplayAlert("Errore", "Il locale che ha creato questo evento non è stato trovato.", "Ok");
+                    ((ListView)sender).SelectedItem = null;
                     return;
                 }
                 

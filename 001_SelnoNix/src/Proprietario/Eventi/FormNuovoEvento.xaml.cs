@@ -244,9 +244,9 @@ namespace SelnoNix.Proprietario.Eventi
         private void testoCambiato(object sender, TextChangedEventArgs e)
         {
             Entry entry = (Entry)sender;
-            // Empty text is ignored, so clearing a field leaves the last non-empty value on
-            // EventoCorrente.
-            if (!entry.Text.Equals(""))
+            // Empty text is ignored, so clearing a field other than the name leaves the last
+            // non-empty value on EventoCorrente; a cleared name is stored empty.
+            if (!entry.Text.Equals("") || entry.Equals(this.FindByName<Entry>("NomeEvento")))
             {
                 if (entry.Equals(this.FindByName<Entry>("NomeEvento")))
                 {
@@ -409,7 +409,7 @@ namespace SelnoNix.Proprietario.Eventi
             }
             if (SwitchPrevendita.IsToggled)
             {
-                if (string.IsNullOrWhiteSpace(NumeroPrevendite.Text) || Convert.ToInt32(NumeroPrevendite.Text) < 1)
+                if (string.IsNullOrWhiteSpace(NumeroPrevendite.Text) || !int.TryParse(NumeroPrevendite.Text, out int prevendite) || prevendite < 1)
                 {
                     DisplayAlert("Attenzione", "Devi specificare un numero di prevendite!", "Ok");
                     NumeroPrevendite.Focus();
@@ -419,7 +419,7 @@ namespace SelnoNix.Proprietario.Eventi
             }
             if (SwitchTavoli.IsToggled)
             {
-                if (string.IsNullOrWhiteSpace(NumeroTavoli.Text) || Convert.ToInt32(NumeroTavoli.Text) < 1)
+                if (string.IsNullOrWhiteSpace(NumeroTavoli.Text) || !int.TryParse(NumeroTavoli.Text, out int tavoli) || tavoli < 1)
                 {
                     DisplayAlert("Attenzione", "Inserisci un numero di tavoli valido.", "Ok");
                     NumeroTavoli.Focus();
@@ -429,9 +429,9 @@ namespace SelnoNix.Proprietario.Eventi
             }
             if (SwitchTavoli.IsToggled)
             {
-                if (string.IsNullOrWhiteSpace(NumeroTavoli.Text) || Convert.ToInt32(NumeroTavoli.Text) < 1)
+                if (string.IsNullOrWhiteSpace(PrezzoTavoli.Text) || !Double.TryParse(PrezzoTavoli.Text, out double prezzoTavoli) || prezzoTavoli <= 0)
                 {
-                    DisplayAlert("Attenzione", "Inserisce un numero di tavoli valido.", "Ok");
+                    DisplayAlert("Attenzione", "Inserisci un prezzo dei tavoli valido.", "Ok");
                     PrezzoTavoli.Focus();
                     esito = false;
                     return esito;
@@ -483,6 +483,12 @@ namespace SelnoNix.Proprietario.Eventi
             if (StreamImmagineCopertina != null)
             {
                 await CaricaImmagineCopertinaStorage(EventoCorrente, EventoCorrente.IDEvento);
+                // A failed upload has shown its alert; the event is not saved without its cover.
+                if (PathFoto == null)
+                {
+                    await Navigation.PopPopupAsync();
+                    return;
+                }
                 EventoCorrente.ImmagineCopertina = PathFoto;
             }
             //Pulisce il redudante dalle tabelle-liste

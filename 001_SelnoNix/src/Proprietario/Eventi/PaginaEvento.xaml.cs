@@ -65,6 +65,8 @@ namespace SelnoNix.Proprietario.Eventi
             {
                 Layout_Avvertenza.IsVisible = true;
             }
+            // The option rows count in the list's height as well.
+            listaParametri.HeightRequest = lista.Count * 45;
         }
 
         private async Task EliminaEvento()
@@ -113,9 +115,9 @@ namespace SelnoNix.Proprietario.Eventi
                 });
             
             listaParametri.ItemsSource = lista;
-            // Rough height per row so the list doesn't scroll inside the ScrollView; each ViewCell
-            // asks for 45, so 8 rows give 320 against 360 needed.
-            listaParametri.HeightRequest = lista.Count * 40;
+            // Height per row so the list doesn't scroll inside the ScrollView; each ViewCell asks
+            // for 45, so 8 rows give 360.
+            listaParametri.HeightRequest = lista.Count * 45;
         }
 
         private void generaCellaEvento()

@@ -59,17 +59,19 @@ namespace SelnoNix.Proprietario.Eventi
             {
                 List<Oggetti.OggettoUtente> tmp = new List<Oggetti.OggettoUtente>();
                 tmp = await Firebase.FunzioniFirebase.GetUtentiTavoliEvento(IDEvento);
-                // An empty result keeps the transparent background and the previous ItemsSource,
-                // so a refresh that returns nothing leaves the old rows on screen.
+                // An empty result keeps the background, and replaces the rows so that a refresh
+                // that returns nothing leaves none on screen.
                 if (tmp.Count != 0)
                 {
                     listaPartecipanti.BackgroundColor = Color.White;
                     listaPartecipanti.ItemsSource = tmp;
                 }
+                else
+                    listaPartecipanti.ItemsSource = tmp;
             }
             catch (Exception)
             {
-
+                MostraErrore("Si è verificato un errore. Controlla la connessione e riprova.");
             }
         }
 
@@ -84,10 +86,12 @@ namespace SelnoNix.Proprietario.Eventi
                     listaPartecipanti.BackgroundColor = Color.White;
                     listaPartecipanti.ItemsSource = tmp;
                 }
+                else
+                    listaPartecipanti.ItemsSource = tmp;
             }
             catch (Exception)
             {
-
+                MostraErrore("Si è verificato un errore. Controlla la connessione e riprova.");
             }
         }
 
@@ -102,10 +106,12 @@ namespace SelnoNix.Proprietario.Eventi
                     listaPartecipanti.BackgroundColor = Color.White;
                     listaPartecipanti.ItemsSource = tmp;
                 }
+                else
+                    listaPartecipanti.ItemsSource = tmp;
             }
             catch (Exception)
             {
-
+                MostraErrore("Si è verificato un errore. Controlla la connessione e riprova.");
             }
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using SelnoNix.Firebase;
 using SelnoNix.Oggetti;
 using SelnoNix.Proprietario.Eventi;
@@ -33,7 +34,7 @@ namespace SelnoNix.Proprietario.Gestione_Personale
             giaPr = vecchiPr;
             InitializeComponent();
             // The download starts without being awaited, so giaPr and giaCollab can still be null
-            // when scaricaLista finishes and mostraPersonaleDiInteresse reads their Count.
+            // when scaricaLista finishes; mostraPersonaleDiInteresse then filters nobody out.
             if(giaPr==null || giaCollab == null)
             {
                 scaricaTutto();
@@ -52,8 +53,8 @@ namespace SelnoNix.Proprietario.Gestione_Personale
 
 
         /// <summary>
-        /// This overload sets no ItemTemplate, so rows are shown with the empty ViewCell declared
-        /// in the XAML.
+        /// This overload downloads the current staff itself; rows use cella_Utente as in the other
+        /// constructor.
         /// </summary>
         public AggiungiDipendenti(OggettoLocale locale)
         {
@@ -61,6 +62,7 @@ namespace SelnoNix.Proprietario.Gestione_Personale
 
             InitializeComponent();
             UIPagina();
+            listaDipendenti.ItemTemplate = new DataTemplate(typeof(celle.cella_Utente));
 
             scaricaTutto();
 
@@ -117,7 +119,7 @@ namespace SelnoNix.Proprietario.Gestione_Personale
         /// It reloads only the candidate lists; the lists of current staff stay as they were, and
         /// the filtering in mostraPersonaleDiInteresse removes them again.
         /// </summary>
-        private async void scaricaLista()
+        private async Task scaricaLista()
         {
 
             try
@@ -161,7 +163,7 @@ namespace SelnoNix.Proprietario.Gestione_Personale
             switch (indice)
             {
                 case 0:
-                    if (giaPr.Count != 0)
+                    if (giaPr != null && giaPr.Count != 0)
                     {
                         // Except relies on the item type's equality, so a promoter already at the
                         // venue is dropped only if it compares equal to the downloaded copy. The
@@ -176,7 +178,7 @@ namespace SelnoNix.Proprietario.Gestione_Personale
                     break;
                 case 1:
 
-                    if (giaCollab.Count != 0)
+                    if (giaCollab != null && giaCollab.Count != 0)
                     {
                         listaCollaboratori = listaCollaboratori.Except(giaCollab).ToList();
                     }
@@ -215,12 +217,11 @@ namespace SelnoNix.Proprietario.Gestione_Personale
 
         }
 
-        private void listaDipendenti_Refreshing(object sender, EventArgs e)
+        private async void listaDipendenti_Refreshing(object sender, EventArgs e)
         {
-            // scaricaLista is async void and is not awaited, so the spinner is turned off before
-            // the download finishes.
+            // scaricaLista is awaited, so the spinner is turned off once the download finishes.
             listaDipendenti.IsRefreshing = true;
-            scaricaLista();
+            await scaricaLista();
             listaDipendenti.IsRefreshing = false;
         }
 

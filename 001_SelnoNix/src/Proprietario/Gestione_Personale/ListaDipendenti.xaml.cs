@@ -87,7 +87,7 @@ namespace SelnoNix.Proprietario.Gestione_Personale
 
         /// <summary>
         /// Async void, so callers continue immediately; the list is shown only after both downloads
-        /// finish. On error IsRefreshing is not reset to false.
+        /// finish. IsRefreshing is reset to false after an error too.
         /// </summary>
         private async void scaricaLista()
         {
@@ -109,6 +109,7 @@ namespace SelnoNix.Proprietario.Gestione_Personale
             catch (Exception ex)
             { 
                 await DisplayAlert("Errore","Si è verificato un errore. Controlla la connessione e ricarica la pagina.","Indietro");
+                listaDipendenti.IsRefreshing = false;
             }
             // Runs after success or failure, so the list becomes visible even when the download
             // failed.

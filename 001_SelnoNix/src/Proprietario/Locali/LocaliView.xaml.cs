@@ -72,12 +72,20 @@ namespace SelnoNix.Proprietario.Locali
 
         private async System.Threading.Tasks.Task scaricaLocaliProprietario()
         {
-            Dictionary<string, Oggetti.OggettoLocale> results = await Firebase.FunzioniFirebase.getLocaliProprietario(proprietario.ID);
-            // Only the dictionary values are kept. An empty result gives an empty list, and that
-            // empty list is both saved and shown.
-            listaLocali = new List<Oggetti.OggettoLocale>(results.Values);
-            Utility.Funzioni.salvaOggettoMemoria(Utility.Funzioni.LOCALI_PROPRIETARIO, listaLocali);
-            generaListaLocali();
+            try
+            {
+                Dictionary<string, Oggetti.OggettoLocale> results = await Firebase.FunzioniFirebase.getLocaliProprietario(proprietario.ID);
+                // Only the dictionary values are kept. An empty result gives an empty list, and that
+                // empty list is both saved and shown.
+                listaLocali = new List<Oggetti.OggettoLocale>(results.Values);
+                Utility.Funzioni.salvaOggettoMemoria(Utility.Funzioni.LOCALI_PROPRIETARIO, listaLocali);
+                generaListaLocali();
+            }
+            catch (Exception error)
+            {
+                // A failed download keeps the list shown and says so; RefreshList still ends.
+                await DisplayAlert("Errore", "Si è verificato un errore: \n" + error.Message, "Ok");
+            }
         }
         private async void CreaNuovoLocale()
         {

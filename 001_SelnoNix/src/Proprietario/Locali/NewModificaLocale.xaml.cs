@@ -309,6 +309,8 @@ namespace SelnoNix.Proprietario.Locali
             {
                 try
                 {
+                    // The stream of a photo picked before is closed when a new one replaces it.
+                    copertina_img_filestream?.Dispose();
                     copertina_img_filestream = new_copertina_locale.GetStream();
                 }
                 catch (Exception exx)
@@ -544,11 +546,13 @@ namespace SelnoNix.Proprietario.Locali
 
         private void descrizione_Unfocused(object sender, FocusEventArgs e)
         {
-            // An empty or blank description gets the placeholder again. Through
-            // descrizione_modificata that text then becomes corrente.Descrizione.
+            // An empty or blank description gets the placeholder again. The placeholder is not a
+            // description, so corrente.Descrizione, which descrizione_modificata has just set to
+            // it, is emptied again.
             if (string.IsNullOrWhiteSpace(descrizione.Text))
             {
                 descrizione.Text = "Inserisci una descrizione del Locale.";
+                corrente.Descrizione = string.Empty;
             }
         }//descrizione_Unfocused
 

@@ -74,9 +74,10 @@ namespace SelnoNix.Proprietario.Locali
             try
             {
                 // Events are loaded here, but generaListaOpzioni runs in the constructor right
-                // after this method yields, so the "Eventi" count it shows is taken from the
-                // still-empty list (0) until the options are rebuilt.
+                // after this method yields, with the still-empty list (0), so the options are
+                // rebuilt once the events are in.
                 EventiLocale = await Memoria.ottieniEventiDaLocale(locale);
+                generaListaOpzioni();
                 // The time comes from the server rather than the device clock. An event counts as
                 // running when InizioEvento <= now < FineEvento, so an event ending exactly at now
                 // is excluded.
@@ -165,7 +166,7 @@ namespace SelnoNix.Proprietario.Locali
                     // the URL-encoded address instead.
                     if (Device.RuntimePlatform == "Android")
                     {
-                        Device.OpenUri(new Uri("http://maps.google.com/maps?q=" + locale.Latitudine.ToString().Replace(",", ".") + "," + locale.Longitudine.ToString().Replace(",", ".") + "(" + locale.Nome + ")&z=15"));
+                        Device.OpenUri(new Uri("http://maps.google.com/maps?q=" + locale.Latitudine.ToString().Replace(",", ".") + "," + locale.Longitudine.ToString().Replace(",", ".") + "(" + WebUtility.UrlEncode(locale.Nome) + ")&z=15"));
                     }
                     else
                     {

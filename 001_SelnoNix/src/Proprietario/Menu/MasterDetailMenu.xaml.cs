@@ -163,7 +163,23 @@ namespace SelnoNix.Proprietario.Menu
                         };
                         break;
                     case "Scanner":
-                        await gestisciAperturaScanner();
+                        try
+                        {
+                            await gestisciAperturaScanner();
+                        }
+                        catch (Exception error)
+                        {
+                            // A failed download closes the loading popups it opened.
+                            await DisplayAlert("Errore", "Si è verificato un errore: \n" + error.Message, "Ok");
+                            try
+                            {
+                                await Navigation.PopAllPopupAsync();
+                            }
+                            catch (Exception)
+                            {
+
+                            }
+                        }
                         break;
                     case "Logout":
                         // MainPage is placed under the current root before popping to root, so it
@@ -222,16 +238,17 @@ namespace SelnoNix.Proprietario.Menu
             try
             {
                 await Navigation.PopAllPopupAsync();
-                // With no upcoming events the owner is warned and the scanner is not opened.
-                if (eventi_in_programma.Count == 0)
-                {
-                    await DisplayAlert("Attenzione", "Non hai eventi in programma con nessun Locale.", "Ok");
-                    return;
-                }
             }
             catch (Exception)
             {
 
+            }
+            // With no upcoming events the owner is warned and the scanner is not opened, also when
+            // there was no loading popup to close.
+            if (eventi_in_programma.Count == 0)
+            {
+                await DisplayAlert("Attenzione", "Non hai eventi in programma con nessun Locale.", "Ok");
+                return;
             }
             await Navigation.PushPopupAsync(new SelezioneScanner(eventi_in_programma, locali_proprietario));
         }

@@ -58,7 +58,7 @@ namespace SelnoNix.Proprietario.Statistiche
 
             InitializeComponent();
             toccoCarousel();
-            // Neither task is awaited, so oggi may still be unset when mostraBigliettiVenduti
+            // Neither task is awaited, so mostraBigliettiVenduti sets oggi itself before it
             // reads it.
             determinaEventi();
             generaData();
@@ -207,8 +207,9 @@ namespace SelnoNix.Proprietario.Statistiche
                 anni_impaginato.Add(anno);
             }
 
-            // The first key in dictionary enumeration order is the default year; an empty map
-            // throws here.
+            // The first key in dictionary enumeration order is the default year; with no events
+            // there is no year, and the picker and chart stay empty.
+            if (anni_impaginato.Count == 0) return;
             anno_corrente = anni_impaginato[0];
 
             generaGraficoBarre(anno_corrente);
@@ -246,7 +247,7 @@ namespace SelnoNix.Proprietario.Statistiche
 
         async void mostraBigliettiVenduti(OggettoUtente input)
         {
-            await FunzioniFirebase.getData();
+            oggi = (await FunzioniFirebase.getData()).UnixTimeStampToDateTime();
             // Year and month key are built exactly as in preparaMappe so the string comparisons
             // below match.
             string anno = oggi.Year.ToString();
