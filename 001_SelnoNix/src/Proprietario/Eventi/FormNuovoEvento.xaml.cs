@@ -409,7 +409,7 @@ namespace SelnoNix.Proprietario.Eventi
             }
             if (SwitchPrevendita.IsToggled)
             {
-                if (string.IsNullOrWhiteSpace(NumeroPrevendite.Text) || !int.TryParse(NumeroPrevendite.Text, out int prevendite) || prevendite < 1)
+                if (!int.TryParse(NumeroPrevendite.Text, out int prevendite) || prevendite < 1)
                 {
                     DisplayAlert("Attenzione", "Devi specificare un numero di prevendite!", "Ok");
                     NumeroPrevendite.Focus();
@@ -419,7 +419,7 @@ namespace SelnoNix.Proprietario.Eventi
             }
             if (SwitchTavoli.IsToggled)
             {
-                if (string.IsNullOrWhiteSpace(NumeroTavoli.Text) || !int.TryParse(NumeroTavoli.Text, out int tavoli) || tavoli < 1)
+                if (!int.TryParse(NumeroTavoli.Text, out int tavoli) || tavoli < 1)
                 {
                     DisplayAlert("Attenzione", "Inserisci un numero di tavoli valido.", "Ok");
                     NumeroTavoli.Focus();
@@ -429,7 +429,7 @@ namespace SelnoNix.Proprietario.Eventi
             }
             if (SwitchTavoli.IsToggled)
             {
-                if (string.IsNullOrWhiteSpace(PrezzoTavoli.Text) || !Double.TryParse(PrezzoTavoli.Text, out double prezzoTavoli) || prezzoTavoli <= 0)
+                if (!Double.TryParse(PrezzoTavoli.Text, out double prezzoTavoli) || prezzoTavoli <= 0)
                 {
                     DisplayAlert("Attenzione", "Inserisci un prezzo dei tavoli valido.", "Ok");
                     PrezzoTavoli.Focus();

@@ -39,6 +39,9 @@ namespace SelnoNix.Proprietario.Eventi
             // the list.
             PopolaLista();
             aggiungiOpzioniModifica();
+            // Height per row so the list doesn't scroll inside the ScrollView; each ViewCell asks
+            // for 45, so 8 rows give 360. Set once every row, options included, is in.
+            listaParametri.HeightRequest = lista.Count * 45;
 
         }
 
@@ -65,8 +68,6 @@ namespace SelnoNix.Proprietario.Eventi
             {
                 Layout_Avvertenza.IsVisible = true;
             }
-            // The option rows count in the list's height as well.
-            listaParametri.HeightRequest = lista.Count * 45;
         }
 
         private async Task EliminaEvento()
@@ -115,9 +116,6 @@ namespace SelnoNix.Proprietario.Eventi
                 });
             
             listaParametri.ItemsSource = lista;
-            // Height per row so the list doesn't scroll inside the ScrollView; each ViewCell asks
-            // for 45, so 8 rows give 360.
-            listaParametri.HeightRequest = lista.Count * 45;
         }
 
         private void generaCellaEvento()

@@ -59,15 +59,11 @@ namespace SelnoNix.Proprietario.Eventi
             {
                 List<Oggetti.OggettoUtente> tmp = new List<Oggetti.OggettoUtente>();
                 tmp = await Firebase.FunzioniFirebase.GetUtentiTavoliEvento(IDEvento);
-                // An empty result keeps the background, and replaces the rows so that a refresh
-                // that returns nothing leaves none on screen.
+                // An empty result keeps the background, and still replaces the rows so that a
+                // refresh that returns nothing leaves none on screen.
                 if (tmp.Count != 0)
-                {
                     listaPartecipanti.BackgroundColor = Color.White;
-                    listaPartecipanti.ItemsSource = tmp;
-                }
-                else
-                    listaPartecipanti.ItemsSource = tmp;
+                listaPartecipanti.ItemsSource = tmp;
             }
             catch (Exception)
             {
@@ -82,12 +78,8 @@ namespace SelnoNix.Proprietario.Eventi
                 List<Oggetti.OggettoUtente> tmp = new List<Oggetti.OggettoUtente>();
                 tmp = await Firebase.FunzioniFirebase.GetPrevenditaEvento(IDEvento);
                 if (tmp.Count != 0)
-                {
                     listaPartecipanti.BackgroundColor = Color.White;
-                    listaPartecipanti.ItemsSource = tmp;
-                }
-                else
-                    listaPartecipanti.ItemsSource = tmp;
+                listaPartecipanti.ItemsSource = tmp;
             }
             catch (Exception)
             {
@@ -102,12 +94,8 @@ namespace SelnoNix.Proprietario.Eventi
                 List<Oggetti.OggettoUtente> tmp = new List<Oggetti.OggettoUtente>();
                 tmp = await Firebase.FunzioniFirebase.GetListaEvento(IDEvento);
                 if (tmp.Count != 0)
-                {
                     listaPartecipanti.BackgroundColor = Color.White;
-                    listaPartecipanti.ItemsSource = tmp;
-                }
-                else
-                    listaPartecipanti.ItemsSource = tmp;
+                listaPartecipanti.ItemsSource = tmp;
             }
             catch (Exception)
             {

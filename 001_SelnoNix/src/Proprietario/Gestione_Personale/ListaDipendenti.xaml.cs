@@ -104,15 +104,14 @@ namespace SelnoNix.Proprietario.Gestione_Personale
                 
 
                 cambiaCosaVisualizzare(SegmentControl.SelectedSegment);
-                listaDipendenti.IsRefreshing = false; 
             }
             catch (Exception ex)
             { 
                 await DisplayAlert("Errore","Si è verificato un errore. Controlla la connessione e ricarica la pagina.","Indietro");
-                listaDipendenti.IsRefreshing = false;
             }
-            // Runs after success or failure, so the list becomes visible even when the download
-            // failed.
+            // Runs after success or failure, so the spinner stops and the list becomes visible
+            // even when the download failed.
+            listaDipendenti.IsRefreshing = false;
             listaDipendenti.IsVisible = true;
         }
         private void segmented_action(object sender, SegmentedControl.FormsPlugin.Abstractions.ValueChangedEventArgs e)

@@ -58,8 +58,8 @@ namespace SelnoNix.Proprietario.Statistiche
 
             InitializeComponent();
             toccoCarousel();
-            // Neither task is awaited, so mostraBigliettiVenduti sets oggi itself before it
-            // reads it.
+            // Neither task is awaited, so mostraBigliettiVenduti awaits generaData itself before it
+            // reads oggi.
             determinaEventi();
             generaData();
         }
@@ -247,7 +247,7 @@ namespace SelnoNix.Proprietario.Statistiche
 
         async void mostraBigliettiVenduti(OggettoUtente input)
         {
-            oggi = (await FunzioniFirebase.getData()).UnixTimeStampToDateTime();
+            await generaData();
             // Year and month key are built exactly as in preparaMappe so the string comparisons
             // below match.
             string anno = oggi.Year.ToString();
