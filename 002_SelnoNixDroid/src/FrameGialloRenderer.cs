@@ -23,41 +23,41 @@ namespace SelnoNix.Droid
         /// </summary>
         protected override void OnDraw(Canvas canvas)
 		{
-			Paint paint = new Paint();
-			Paint paint2 = new Paint();
-			Paint paint3 = new Paint();
-			paint.AntiAlias = true;
-			paint.SetStyle(Paint.Style.Stroke);
-			paint.StrokeWidth = (float)(Frame_AvvertenzaGiallo.myFrameWidth + 2f);
-			paint.Color = Frame_AvvertenzaGiallo.myFrameColor.ToAndroid();
-			paint2.AntiAlias = true;
-			paint2.SetStyle(Paint.Style.Stroke);
-			paint2.StrokeWidth = (float)Frame_AvvertenzaGiallo.myFrameWidth;
-			paint2.Color = Frame_AvvertenzaGiallo.myBackgroundColor.ToAndroid();
-			paint3.SetStyle(Paint.Style.Stroke);
-			paint3.StrokeWidth = (float)4;
-			paint3.Color = Frame_AvvertenzaGiallo.myBackgroundColor.ToAndroid();
+			Paint borderPaint = new Paint();
+			Paint backgroundPaint = new Paint();
+			Paint outlinePaint = new Paint();
+			borderPaint.AntiAlias = true;
+			borderPaint.SetStyle(Paint.Style.Stroke);
+			borderPaint.StrokeWidth = Frame_AvvertenzaGiallo.myFrameWidth + 2f;
+			borderPaint.Color = Frame_AvvertenzaGiallo.myFrameColor.ToAndroid();
+			backgroundPaint.AntiAlias = true;
+			backgroundPaint.SetStyle(Paint.Style.Stroke);
+			backgroundPaint.StrokeWidth = Frame_AvvertenzaGiallo.myFrameWidth;
+			backgroundPaint.Color = Frame_AvvertenzaGiallo.myBackgroundColor.ToAndroid();
+			outlinePaint.SetStyle(Paint.Style.Stroke);
+			outlinePaint.StrokeWidth = 4;
+			outlinePaint.Color = Frame_AvvertenzaGiallo.myBackgroundColor.ToAndroid();
 			Rect bounds = new Rect();
 			canvas.GetClipBounds(bounds);
-			RectF rectF = new RectF();
-			rectF.Set(bounds);
-			RectF rectF2 = new RectF();
-			rectF2.Set(bounds);
+			RectF outlineRect = new RectF();
+			outlineRect.Set(bounds);
+			RectF borderRect = new RectF();
+			borderRect.Set(bounds);
 
 			// Insets the inner rectangle by the stroke width plus 3 on each side, so the centred
 			// stroke stays inside the clip; with width 2 the inset is 5, and on a view narrower
 			// than twice that, Left passes Right.
-			rectF2.Top += (int)paint2.StrokeWidth + 3;
-			rectF2.Bottom -= (int)paint2.StrokeWidth + 3;
-			rectF2.Left += (int)paint2.StrokeWidth + 3;
-			rectF2.Right -= (int)paint2.StrokeWidth + 3;
+			borderRect.Top += (int)backgroundPaint.StrokeWidth + 3;
+			borderRect.Bottom -= (int)backgroundPaint.StrokeWidth + 3;
+			borderRect.Left += (int)backgroundPaint.StrokeWidth + 3;
+			borderRect.Right -= (int)backgroundPaint.StrokeWidth + 3;
 
 			// Outer 4-pixel outline in the background colour with a fixed 10-pixel corner radius.
-			canvas.DrawRoundRect(rectF, (float)10, (float)10, paint3);
-			canvas.DrawRoundRect(rectF2, (float)Frame_AvvertenzaGiallo.myCornerRadius, (float)Frame_AvvertenzaGiallo.myCornerRadius, paint);
+			canvas.DrawRoundRect(outlineRect, 10, 10, outlinePaint);
+			canvas.DrawRoundRect(borderRect, Frame_AvvertenzaGiallo.myCornerRadius, Frame_AvvertenzaGiallo.myCornerRadius, borderPaint);
 			// Drawn over the wider border stroke in the background colour, leaving one pixel of
 			// border colour visible on each edge of the line.
-			canvas.DrawRoundRect(rectF2, (float)Frame_AvvertenzaGiallo.myCornerRadius, (float)Frame_AvvertenzaGiallo.myCornerRadius, paint2);
+			canvas.DrawRoundRect(borderRect, Frame_AvvertenzaGiallo.myCornerRadius, Frame_AvvertenzaGiallo.myCornerRadius, backgroundPaint);
 			base.OnDraw(canvas);
 		}
 

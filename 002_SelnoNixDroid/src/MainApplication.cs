@@ -38,7 +38,7 @@ namespace SelnoNix.Droid
 
             // Notification channels exist only from API 26, so the channel id and name matter only
             // on those versions.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 26)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 FirebasePushNotificationManager.DefaultNotificationChannelId = "DefaultChannel";
                 FirebasePushNotificationManager.DefaultNotificationChannelName = "General";

@@ -25,43 +25,43 @@ namespace SelnoNix.Droid
         protected override void OnDraw(Canvas canvas)
         {
 
-            Paint paint = new Paint();
-            Paint paint2 = new Paint();
-            Paint paint3 = new Paint();
+            Paint borderPaint = new Paint();
+            Paint backgroundPaint = new Paint();
+            Paint outlinePaint = new Paint();
 
-            paint.AntiAlias = true;
-            paint.SetStyle(Paint.Style.Stroke);
-            paint.StrokeWidth = (float)(MyFrame.myFrameWidth + 2f);
-            paint.Color = MyFrame.myFrameColor.ToAndroid();
+            borderPaint.AntiAlias = true;
+            borderPaint.SetStyle(Paint.Style.Stroke);
+            borderPaint.StrokeWidth = MyFrame.myFrameWidth + 2f;
+            borderPaint.Color = MyFrame.myFrameColor.ToAndroid();
 
-            paint2.AntiAlias = true;
-            paint2.SetStyle(Paint.Style.Stroke);
-            paint2.StrokeWidth = (float)MyFrame.myFrameWidth;
-            paint2.Color = MyFrame.myBackgroundColor.ToAndroid();
+            backgroundPaint.AntiAlias = true;
+            backgroundPaint.SetStyle(Paint.Style.Stroke);
+            backgroundPaint.StrokeWidth = MyFrame.myFrameWidth;
+            backgroundPaint.Color = MyFrame.myBackgroundColor.ToAndroid();
 
-            paint3.SetStyle(Paint.Style.Stroke);
-            paint3.StrokeWidth = (float)4;
-            paint3.Color = MyFrame.myBackgroundColor.ToAndroid();
+            outlinePaint.SetStyle(Paint.Style.Stroke);
+            outlinePaint.StrokeWidth = 4;
+            outlinePaint.Color = MyFrame.myBackgroundColor.ToAndroid();
 
             Rect bounds = new Rect();
             canvas.GetClipBounds(bounds);
 
-            RectF rectF = new RectF();
-            rectF.Set(bounds);
+            RectF outlineRect = new RectF();
+            outlineRect.Set(bounds);
 
-            RectF rectF2 = new RectF();
-            rectF2.Set(bounds);
+            RectF borderRect = new RectF();
+            borderRect.Set(bounds);
             // Inset of stroke width plus 3 per side; a width of 4 gives 7 pixels on each edge.
-            rectF2.Top += (int)paint2.StrokeWidth + 3;
-            rectF2.Bottom -= (int)paint2.StrokeWidth + 3;
-            rectF2.Left += (int)paint2.StrokeWidth + 3;
-            rectF2.Right -= (int)paint2.StrokeWidth + 3;
+            borderRect.Top += (int)backgroundPaint.StrokeWidth + 3;
+            borderRect.Bottom -= (int)backgroundPaint.StrokeWidth + 3;
+            borderRect.Left += (int)backgroundPaint.StrokeWidth + 3;
+            borderRect.Right -= (int)backgroundPaint.StrokeWidth + 3;
 
-            canvas.DrawRoundRect(rectF, (float)10, (float)10, paint3);
+            canvas.DrawRoundRect(outlineRect, 10, 10, outlinePaint);
             // The wider border stroke goes first, then the narrower background-coloured stroke
             // covers its middle.
-            canvas.DrawRoundRect(rectF2, (float)MyFrame.myCornerRadius, (float)MyFrame.myCornerRadius, paint);
-            canvas.DrawRoundRect(rectF2, (float)MyFrame.myCornerRadius, (float)MyFrame.myCornerRadius, paint2);
+            canvas.DrawRoundRect(borderRect, MyFrame.myCornerRadius, MyFrame.myCornerRadius, borderPaint);
+            canvas.DrawRoundRect(borderRect, MyFrame.myCornerRadius, MyFrame.myCornerRadius, backgroundPaint);
 
             base.OnDraw(canvas);
         }
