@@ -18,49 +18,49 @@ namespace SelnoNix.Proprietario.Eventi
         BoxView BoxViewPrimaria;
         BoxView BoxViewSecondaria;
         Grid cellaArtistaGenere;
-        Label l6;
+        Label LabelArtista;
         Entry ArtistaEvento;
-        Label l7;
+        Label LabelGenere;
         Picker PickerGenere;
-        Label l1;
+        Label LabelDescrizione;
         Editor DescrizioneEvento;
-        Label l2;
-        Label l3;
-        BoxView BV;
+        Label LabelDataInizio;
+        Label LabelDataFine;
+        BoxView SeparatoreDate;
         DatePicker DataInizioEvento;
         TimePicker OrarioInizio;
         DatePicker DataFineEvento;
         TimePicker OrarioFine;
         StackLayout stack_prezzo;
-        Label l4;
-        Label l8;
+        Label LabelPrezzo;
+        Label LabelGratuito;
         Switch SwitchGratuito;
         StackLayout LayoutPrezzo;
-        Label l9;
+        Label LabelPrezzoBiglietto;
         Entry PrezzoBiglietto;
-        Label l10;
+        Label LabelEuro;
         StackLayout layout_restrizioni;
-        StackLayout sl1;
+        StackLayout IntestazioneRestrizioni;
         Switch SwitchRestrizioni;
         Editor DescrizioneRestrizioni;
         StackLayout LayoutRestrizioni;
-        Label l11;
+        Label LabelEta;
         Label EtaMinima;
         Stepper StepperEta;
         StackLayout LayoutPrevendite;
-        StackLayout sl2;
+        StackLayout IntestazionePrevendita;
         Switch SwitchPrevendita;
-        Label l12;
+        Label LabelNumeroPrevendite;
         Entry NumeroPrevendite;
         StackLayout LayoutTavoli;
-        StackLayout sl3;
+        StackLayout IntestazioneTavoli;
         Switch SwitchTavoli;
-        Label l13;
+        Label LabelNumeroTavoli;
         Entry NumeroTavoli;
-        Label l14;
+        Label LabelPrezzoTavoli;
         Entry PrezzoTavoli;
         Editor DescrizioneTavoli;
-        Label l15;
+        Label LabelPagamentoAlLocale;
         Switch SwitchPagamentoAlLocale;
 
         #region LAYOUT
@@ -179,7 +179,7 @@ namespace SelnoNix.Proprietario.Eventi
                 }
             };
 
-            l6 = new Label
+            LabelArtista = new Label
             {
                 Text = "Artista",
                 FontSize = 20,
@@ -190,7 +190,7 @@ namespace SelnoNix.Proprietario.Eventi
                 VerticalOptions = LayoutOptions.Start,
                 TextColor = Color.White
             };
-            cellaArtistaGenere.Children.Add(l6, 0, 0);
+            cellaArtistaGenere.Children.Add(LabelArtista, 0, 0);
 
             ArtistaEvento = new Entry
             {
@@ -202,7 +202,7 @@ namespace SelnoNix.Proprietario.Eventi
             ArtistaEvento.TextChanged += testoCambiato;
             cellaArtistaGenere.Children.Add(ArtistaEvento, 0, 1);
 
-            l7 = new Label
+            LabelGenere = new Label
             {
                 Text = "Genere",
                 FontSize = 20,
@@ -213,7 +213,7 @@ namespace SelnoNix.Proprietario.Eventi
                 VerticalOptions = LayoutOptions.Start,
                 TextColor = Color.White
             };
-            cellaArtistaGenere.Children.Add(l7, 1, 0);
+            cellaArtistaGenere.Children.Add(LabelGenere, 1, 0);
 
             PickerGenere = new Picker
             {
@@ -233,7 +233,7 @@ namespace SelnoNix.Proprietario.Eventi
             };
 
             // Description
-            l1 = new Label
+            LabelDescrizione = new Label
             {
                 Text = "Descrizione",
                 FontSize = 20,
@@ -264,7 +264,7 @@ namespace SelnoNix.Proprietario.Eventi
                 BackgroundColor = Color.White,
                 VerticalOptions = LayoutOptions.Start,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
-                Children = { l1, DescrizioneEvento }
+                Children = { LabelDescrizione, DescrizioneEvento }
             };
 
             // Start and end date and time
@@ -287,7 +287,7 @@ namespace SelnoNix.Proprietario.Eventi
                 }
             };
 
-            l2 = new Label
+            LabelDataInizio = new Label
             {
                 Text = "Data e Ora Inizio",
                 FontSize = 20,
@@ -298,9 +298,9 @@ namespace SelnoNix.Proprietario.Eventi
                 VerticalOptions = LayoutOptions.Start,
                 TextColor = Color.White
             };
-            gridDate.Children.Add(l2, 0, 0);
+            gridDate.Children.Add(LabelDataInizio, 0, 0);
 
-            l3 = new Label
+            LabelDataFine = new Label
             {
                 Text = "Data e Ora Fine",
                 FontSize = 20,
@@ -311,10 +311,10 @@ namespace SelnoNix.Proprietario.Eventi
                 VerticalOptions = LayoutOptions.Start,
                 TextColor = Color.White
             };
-            gridDate.Children.Add(l3, 2, 0);
+            gridDate.Children.Add(LabelDataFine, 2, 0);
 
-            BV = new BoxView();
-            gridDate.Children.Add(BV, 1, 2, 0, 2);
+            SeparatoreDate = new BoxView();
+            gridDate.Children.Add(SeparatoreDate, 1, 2, 0, 2);
 
             DataInizioEvento = new DatePicker
             {
@@ -347,7 +347,7 @@ namespace SelnoNix.Proprietario.Eventi
             gridDate.Children.Add(stackDataFine, 2, 1);
 
             // Price
-            l4 = new Label
+            LabelPrezzo = new Label
             {
                 Text = "Prezzo",
                 FontSize = 20,
@@ -359,7 +359,7 @@ namespace SelnoNix.Proprietario.Eventi
                 TextColor = Color.White
             };
 
-            l8 = new Label
+            LabelGratuito = new Label
             {
                 Text = "Evento Gratuito",
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -382,10 +382,10 @@ namespace SelnoNix.Proprietario.Eventi
                 Orientation = StackOrientation.Horizontal,
                 HorizontalOptions = LayoutOptions.Center,
                 HeightRequest = 40,
-                Children = { l8, SwitchGratuito }
+                Children = { LabelGratuito, SwitchGratuito }
             };
 
-            l9 = new Label
+            LabelPrezzoBiglietto = new Label
             {
                 Text = "Prezzo Biglietto:",
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -406,7 +406,7 @@ namespace SelnoNix.Proprietario.Eventi
             };
             PrezzoBiglietto.TextChanged += testoCambiato;
 
-            l10 = new Label
+            LabelEuro = new Label
             {
                 Text = "€",
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -422,13 +422,13 @@ namespace SelnoNix.Proprietario.Eventi
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 HeightRequest = 40,
                 Margin = new Thickness(65, 0, 65, 0),
-                Children = { l9, PrezzoBiglietto, l10 }
+                Children = { LabelPrezzoBiglietto, PrezzoBiglietto, LabelEuro }
             };
 
             stack_prezzo = new StackLayout
             {
                 BackgroundColor = Color.White,
-                Children = { l4, stackGratuito, LayoutPrezzo }
+                Children = { LabelPrezzo, stackGratuito, LayoutPrezzo }
             };
 
             // Restrictions
@@ -452,7 +452,7 @@ namespace SelnoNix.Proprietario.Eventi
             SwitchRestrizioni.Toggled += SwitchRestrizioni_Toggled;
             SwitchRestrizioni.IsToggled = false;
 
-            sl1 = new StackLayout
+            IntestazioneRestrizioni = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -471,7 +471,7 @@ namespace SelnoNix.Proprietario.Eventi
             DescrizioneRestrizioni.TextColor = Color.LightGray;
             DescrizioneRestrizioni.HeightRequest = 150;
 
-            l11 = new Label
+            LabelEta = new Label
             {
                 Text = "Eta'",
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -507,7 +507,7 @@ namespace SelnoNix.Proprietario.Eventi
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 HeightRequest = 40,
                 Margin = new Thickness(20, 0, 20, 0),
-                Children = { l11, EtaMinima, StepperEta }
+                Children = { LabelEta, EtaMinima, StepperEta }
             };
 
             layout_restrizioni = new StackLayout
@@ -516,7 +516,7 @@ namespace SelnoNix.Proprietario.Eventi
                 BackgroundColor = Color.White,
                 VerticalOptions = LayoutOptions.Start,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
-                Children = { sl1, DescrizioneRestrizioni, LayoutRestrizioni }
+                Children = { IntestazioneRestrizioni, DescrizioneRestrizioni, LayoutRestrizioni }
             };
 
             // Presales
@@ -540,7 +540,7 @@ namespace SelnoNix.Proprietario.Eventi
             };
             SwitchPrevendita.Toggled += SwitchPrevendita_Toggled;
 
-            sl2 = new StackLayout
+            IntestazionePrevendita = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -548,7 +548,7 @@ namespace SelnoNix.Proprietario.Eventi
                 Children = { labelPrevendita, SwitchPrevendita }
             };
 
-            l12 = new Label
+            LabelNumeroPrevendite = new Label
             {
                 Text = "Numero di Prevendite",
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -576,7 +576,7 @@ namespace SelnoNix.Proprietario.Eventi
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 HeightRequest = 40,
                 Margin = new Thickness(50, 0, 50, 0),
-                Children = { l12, NumeroPrevendite }
+                Children = { LabelNumeroPrevendite, NumeroPrevendite }
             };
 
             LayoutPrevendite = new StackLayout
@@ -585,7 +585,7 @@ namespace SelnoNix.Proprietario.Eventi
                 BackgroundColor = Color.White,
                 VerticalOptions = LayoutOptions.Start,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
-                Children = { sl2, stackNumeroPrevendite }
+                Children = { IntestazionePrevendita, stackNumeroPrevendite }
             };
 
             // Tables and payment at the venue
@@ -609,7 +609,7 @@ namespace SelnoNix.Proprietario.Eventi
             };
             SwitchTavoli.Toggled += SwitchTavoli_Toggled;
 
-            sl3 = new StackLayout
+            IntestazioneTavoli = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -617,7 +617,7 @@ namespace SelnoNix.Proprietario.Eventi
                 Children = { labelTavoli, SwitchTavoli }
             };
 
-            l13 = new Label
+            LabelNumeroTavoli = new Label
             {
                 Text = "N° Tavoli",
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -645,10 +645,10 @@ namespace SelnoNix.Proprietario.Eventi
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 HeightRequest = 40,
                 Margin = new Thickness(50, 0, 50, 0),
-                Children = { l13, NumeroTavoli }
+                Children = { LabelNumeroTavoli, NumeroTavoli }
             };
 
-            l14 = new Label
+            LabelPrezzoTavoli = new Label
             {
                 Text = "Prezzo",
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -676,7 +676,7 @@ namespace SelnoNix.Proprietario.Eventi
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 HeightRequest = 40,
                 Margin = new Thickness(50, 0, 50, 0),
-                Children = { l14, PrezzoTavoli }
+                Children = { LabelPrezzoTavoli, PrezzoTavoli }
             };
 
             DescrizioneTavoli = new Editor
@@ -690,7 +690,7 @@ namespace SelnoNix.Proprietario.Eventi
             };
             DescrizioneTavoli.TextChanged += editorCambiato;
 
-            l15 = new Label
+            LabelPagamentoAlLocale = new Label
             {
                 Text = "Pagamento Al Locale",
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -714,7 +714,7 @@ namespace SelnoNix.Proprietario.Eventi
                 Orientation = StackOrientation.Horizontal,
                 HorizontalOptions = LayoutOptions.Center,
                 HeightRequest = 40,
-                Children = { l15, SwitchPagamentoAlLocale }
+                Children = { LabelPagamentoAlLocale, SwitchPagamentoAlLocale }
             };
 
             LayoutTavoli = new StackLayout
@@ -723,7 +723,7 @@ namespace SelnoNix.Proprietario.Eventi
                 BackgroundColor = Color.White,
                 VerticalOptions = LayoutOptions.Start,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
-                Children = { sl3, stackNumeroTavoli, stackPrezzoTavoli, DescrizioneTavoli, stackPagamentoAlLocale }
+                Children = { IntestazioneTavoli, stackNumeroTavoli, stackPrezzoTavoli, DescrizioneTavoli, stackPagamentoAlLocale }
             };
 
             var stackContenuto = new StackLayout

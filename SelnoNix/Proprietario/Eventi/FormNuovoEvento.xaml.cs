@@ -217,24 +217,24 @@ namespace SelnoNix.Proprietario.Eventi
             frame_nome.BackgroundColor = alph;
             BoxViewPrimaria.Color = colorePrimarioLocale;
             BoxViewSecondaria.Color = coloreSecondarioLocale;
-            BV.BackgroundColor = colorePrimarioLocale;
-            l1.BackgroundColor = colorePrimarioLocale;
-            l2.BackgroundColor = colorePrimarioLocale;
-            l3.BackgroundColor = colorePrimarioLocale;
-            l4.BackgroundColor = colorePrimarioLocale;
-            l6.BackgroundColor = colorePrimarioLocale;
-            l7.BackgroundColor = colorePrimarioLocale;
-            l8.TextColor = colorePrimarioLocale;
-            l9.TextColor = colorePrimarioLocale;
-            l10.TextColor = colorePrimarioLocale;
-            l11.TextColor = colorePrimarioLocale;
-            l12.TextColor = colorePrimarioLocale;
-            l13.TextColor = colorePrimarioLocale;
-            l14.TextColor = colorePrimarioLocale;
-            l15.TextColor = colorePrimarioLocale;
-            sl1.BackgroundColor = colorePrimarioLocale;
-            sl2.BackgroundColor = colorePrimarioLocale;
-            sl3.BackgroundColor = colorePrimarioLocale;
+            SeparatoreDate.BackgroundColor = colorePrimarioLocale;
+            LabelDescrizione.BackgroundColor = colorePrimarioLocale;
+            LabelDataInizio.BackgroundColor = colorePrimarioLocale;
+            LabelDataFine.BackgroundColor = colorePrimarioLocale;
+            LabelPrezzo.BackgroundColor = colorePrimarioLocale;
+            LabelArtista.BackgroundColor = colorePrimarioLocale;
+            LabelGenere.BackgroundColor = colorePrimarioLocale;
+            LabelGratuito.TextColor = colorePrimarioLocale;
+            LabelPrezzoBiglietto.TextColor = colorePrimarioLocale;
+            LabelEuro.TextColor = colorePrimarioLocale;
+            LabelEta.TextColor = colorePrimarioLocale;
+            LabelNumeroPrevendite.TextColor = colorePrimarioLocale;
+            LabelNumeroTavoli.TextColor = colorePrimarioLocale;
+            LabelPrezzoTavoli.TextColor = colorePrimarioLocale;
+            LabelPagamentoAlLocale.TextColor = colorePrimarioLocale;
+            IntestazioneRestrizioni.BackgroundColor = colorePrimarioLocale;
+            IntestazionePrevendita.BackgroundColor = colorePrimarioLocale;
+            IntestazioneTavoli.BackgroundColor = colorePrimarioLocale;
            
 
 
