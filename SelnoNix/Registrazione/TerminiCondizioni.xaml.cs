@@ -8,7 +8,7 @@ namespace SelnoNix.Registrazione
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TerminiCondizioni : Rg.Plugins.Popup.Pages.PopupPage
     {
-        Registrazione_page input;
+        Registrazione_page registrazione;
         string email, password;
         
         /// <summary>
@@ -18,7 +18,7 @@ namespace SelnoNix.Registrazione
         {
             InitializeComponent();
             settaIos();
-            input = registrazione;
+            this.registrazione = registrazione;
             email = Email;
             password = Password;
         }
@@ -33,7 +33,7 @@ namespace SelnoNix.Registrazione
 
             Navigation.PushPopupAsync(new Popup.Loading_indicator(), true);
 
-            input.generaCredenziali(email, password);
+            registrazione.generaCredenziali(email, password);
 
 
         }
@@ -47,10 +47,10 @@ namespace SelnoNix.Registrazione
             // with 10 spacing, and StackBottoni loses its bottom gap.
             if(Device.RuntimePlatform == "iOS")
             {
-                a1.Margin = new Thickness(0, 10, 0, 10);
-                a2.Margin = new Thickness(0, 10, 0, 10);
-                a1.HeightRequest = 30;
-                a2.HeightRequest = 30;
+                btn_indietro.Margin = new Thickness(0, 10, 0, 10);
+                btn_accetta.Margin = new Thickness(0, 10, 0, 10);
+                btn_indietro.HeightRequest = 30;
+                btn_accetta.HeightRequest = 30;
                 StackBottoni.Margin = new Thickness(0, 0, 0, 0);
             }
         }

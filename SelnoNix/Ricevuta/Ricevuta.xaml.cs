@@ -56,7 +56,7 @@ namespace SelnoNix.Ricevuta
             this.frame_nome.BackgroundColor = alph;
             BoxViewPrimaria.Color = eventoCorrente.colorePrimario;
             BoxViewSecondaria.Color = eventoCorrente.coloreScuro;
-            BV.BackgroundColor = eventoCorrente.colorePrimario;
+            frame_salda.BackgroundColor = eventoCorrente.colorePrimario;
             this.sfondo.Source = Utility.SetterColori.ImmagineBackground(localeCorrente);
 
 

@@ -125,7 +125,7 @@ namespace SelnoNix.Tests
                 t.Esegui(Modulo(0));
                 t.Esegui("tap Avanti");
                 Assert.IsType<TerminiCondizioni>(t.Pagina);
-                t.Esegui("tap a2");
+                t.Esegui("tap btn_accetta");
                 Assert.IsType<EventView>(t.Pagina);
                 Assert.IsType<MasterDetailMenu>(Assert.Single(Pila));
                 var (id, record) = ((JObject)t.Database["Proprietari"]).Properties().Where(p => p.Name != "OWN1").Select(p => (p.Name, p.Value)).Single();
@@ -145,7 +145,7 @@ namespace SelnoNix.Tests
                 t.Avvia();
                 t.Esegui("tap new_account");
                 t.Esegui(Modulo(1));
-                t.Esegui("tap Avanti", "tap a2");
+                t.Esegui("tap Avanti", "tap btn_accetta");
                 Assert.IsType<Main_page_collaboratore>(t.Pagina);
                 Assert.Equal("Ciao Dino!", t.Vista<Label>("name_label").Text);
                 var record = ((JObject)t.Database["Collaboratori"]).Properties().Single(p => p.Name != "COL1").Value;

@@ -48,8 +48,8 @@ namespace SelnoNix.Proprietario.Eventi
         {
             n_tipo_corrente.TextColor = ColorePrimario(LocaleCorrente);
             percentuale_corrente.TextColor = ColorePrimario(LocaleCorrente);
-            b1.TextColor = ColorePrimario(LocaleCorrente);
-            b1.BorderColor = ColorePrimario(LocaleCorrente);
+            info_btn.TextColor = ColorePrimario(LocaleCorrente);
+            info_btn.BorderColor = ColorePrimario(LocaleCorrente);
         }
         /// <summary>
         /// Fills the picker from the event type and shows the first option. An unknown Tipo leaves
