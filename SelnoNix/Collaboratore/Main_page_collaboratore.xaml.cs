@@ -294,13 +294,13 @@ namespace SelnoNix.Collaboratore
                         // scanned from 10:00 the same day.
                         TimeSpan time = new TimeSpan(12, 0, 0);
                         DateTime datemin12 = prossimo.DataInizioEvento - time;
-                        long data_orginiale = DateTimeConverter.DataTimeToUnixTimeStamp(datemin12);
+                        long apertura_scanner = DateTimeConverter.DataTimeToUnixTimeStamp(datemin12);
 
                         // Compares against server time for the same reason as the check on the
                         // event end.
                         long data = await FunzioniFirebase.getData();
 
-                        if (data > data_orginiale)
+                        if (data > apertura_scanner)
                         {
                             await Navigation.PushAsync(new PaginaScanner(prossimo, locale_del_prossimo));
 

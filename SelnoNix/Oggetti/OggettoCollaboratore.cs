@@ -40,9 +40,9 @@ namespace SelnoNix.Oggetti
             {
                 return false;
             }
-            OggettoCollaboratore evento = (obj as OggettoCollaboratore);
+            OggettoCollaboratore collaboratore = obj as OggettoCollaboratore;
             // ID has no default, so calling Equals or GetHashCode before ID is set throws.
-            return ID.Equals(evento.ID);
+            return ID.Equals(collaboratore.ID);
         }
 
         public override int GetHashCode()

@@ -94,8 +94,7 @@ namespace SelnoNix.Oggetti
             }
         }
         /// <summary>
-        /// Field-by-field copy; Distanza and nHangover's siblings are all listed, but Distanza is
-        /// not, so the copy leaves it null.
+        /// Field-by-field copy of every field but Distanza, which the copy leaves null.
         /// </summary>
         public OggettoEvento copia()
         {

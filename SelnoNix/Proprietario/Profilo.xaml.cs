@@ -170,11 +170,11 @@ namespace SelnoNix.Proprietario
         async void locale_selezionato(object sender, ItemTappedEventArgs e)
         {
             OggettoLocale locale_corrente = (OggettoLocale)e.Item;
-            NavigationPage locale = new NavigationPage(new PaginaLocale(locale_corrente)) { BarBackgroundColor = SetterColori.ColorePrimario(locale_corrente), BarTextColor = Color.White };
-            NavigationPage.SetHasNavigationBar(locale, false);
+            NavigationPage pagina = new NavigationPage(new PaginaLocale(locale_corrente)) { BarBackgroundColor = SetterColori.ColorePrimario(locale_corrente), BarTextColor = Color.White };
+            NavigationPage.SetHasNavigationBar(pagina, false);
             // Clearing the selection lets the same venue be tapped again after returning.
             list_locali.SelectedItem = null;
-            await Navigation.PushAsync(locale);
+            await Navigation.PushAsync(pagina);
         }
 
 

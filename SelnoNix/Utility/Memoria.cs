@@ -193,10 +193,10 @@ namespace SelnoNix.Utility
 
         public static void isLoginNewAccount(string email, string password)
         {
-            string[] retrivePass = Funzioni.CaricaCredenziali();
-            if (!(retrivePass == null || retrivePass[0] == null || retrivePass[0].Equals("")))
+            string[] credenziali = Funzioni.CaricaCredenziali();
+            if (!(credenziali == null || credenziali[0] == null || credenziali[0].Equals("")))
             {
-                if (!retrivePass[0].Equals(email))
+                if (!credenziali[0].Equals(email))
                 {
                     Funzioni.pulisciMemoria();
                 }

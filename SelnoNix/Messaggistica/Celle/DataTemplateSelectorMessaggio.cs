@@ -19,7 +19,7 @@ namespace SelnoNix.Messaggistica.Celle
         /// </summary>
         bool isProprietario;
         OggettoProprietario ProprietarioCorrente;
-        OggettoCollaboratore CollaboratoreCorrrente;
+        OggettoCollaboratore CollaboratoreCorrente;
 
 
         public DataTemplateSelectorMessaggio(OggettoProprietario proprietario)
@@ -36,7 +36,7 @@ namespace SelnoNix.Messaggistica.Celle
             TemplateEntrante = new DataTemplate(typeof(MessaggioEntrante));
             TemplateUscente = new DataTemplate(typeof(MessaggioUscente));
 
-            CollaboratoreCorrrente = collaboratore;
+            CollaboratoreCorrente = collaboratore;
             isProprietario = false;
         }
 
@@ -59,7 +59,7 @@ namespace SelnoNix.Messaggistica.Celle
             }
             else
             {
-                if (messaggio.Mittente.Equals(CollaboratoreCorrrente.ID))
+                if (messaggio.Mittente.Equals(CollaboratoreCorrente.ID))
                     return TemplateUscente;
                 else
                     return TemplateEntrante;

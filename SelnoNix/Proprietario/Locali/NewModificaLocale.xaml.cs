@@ -326,8 +326,8 @@ namespace SelnoNix.Proprietario.Locali
         //CAMBIA IL COLORE DEL LOCALE
         void cambia_colore(object sender, SegmentedControl.FormsPlugin.Abstractions.ValueChangedEventArgs e)
         {
-            SegmentedControl.FormsPlugin.Abstractions.SegmentedControl tipo = (SegmentedControl.FormsPlugin.Abstractions.SegmentedControl)sender;
-            switch (tipo.SelectedSegment)
+            SegmentedControl.FormsPlugin.Abstractions.SegmentedControl segmento = (SegmentedControl.FormsPlugin.Abstractions.SegmentedControl)sender;
+            switch (segmento.SelectedSegment)
             {
                 case (1):
                     corrente.ColorePagina = "Blu";
@@ -386,39 +386,39 @@ namespace SelnoNix.Proprietario.Locali
         //DESCRIZIONE MODIFICATA
         void descrizione_modificata(object sender, TextChangedEventArgs e)
         {
-            Editor tipo = (Editor)sender;
-            corrente.Descrizione = tipo.Text;
+            Editor editor = (Editor)sender;
+            corrente.Descrizione = editor.Text;
         }
         //TESTO MODIFICATO
 
         void testo_modificato(object sender, TextChangedEventArgs e)
         {
-            Entry tipo = (Entry)sender;
+            Entry entry = (Entry)sender;
             // Each entry is matched by its XAML name. The contact fields are Entries, even though
             // their names end in _lbl.
-            if (tipo.Equals(this.FindByName<Entry>("nome_locale_entry")))
+            if (entry.Equals(this.FindByName<Entry>("nome_locale_entry")))
             {
-                nome_locale_lbl.Text = tipo.Text;
+                nome_locale_lbl.Text = entry.Text;
                 // The label shows the raw text, while the stored name is trimmed, so the
                 // whitespace-only check in islocalevalido catches names made only of spaces.
-                corrente.Nome = tipo.Text.Trim();
+                corrente.Nome = entry.Text.Trim();
             }
-            if (tipo.Equals(this.FindByName<Entry>("via_entry")))
-                corrente.Indirizzo = tipo.Text;
+            if (entry.Equals(this.FindByName<Entry>("via_entry")))
+                corrente.Indirizzo = entry.Text;
 
-            if (tipo.Equals(this.FindByName<Entry>("cap_entry")))
-                corrente.Cap = tipo.Text;
+            if (entry.Equals(this.FindByName<Entry>("cap_entry")))
+                corrente.Cap = entry.Text;
 
-            if (tipo.Equals(this.FindByName<Entry>("email_lbl")))
-                corrente.EmailLocale = tipo.Text;
+            if (entry.Equals(this.FindByName<Entry>("email_lbl")))
+                corrente.EmailLocale = entry.Text;
 
-            if (tipo.Equals(this.FindByName<Entry>("telefono_lbl")))
-                corrente.Telefono = tipo.Text;
-            if (tipo.Equals(this.FindByName<Entry>("sito_web_lbl")))
-                corrente.SitoWeb = tipo.Text;
+            if (entry.Equals(this.FindByName<Entry>("telefono_lbl")))
+                corrente.Telefono = entry.Text;
+            if (entry.Equals(this.FindByName<Entry>("sito_web_lbl")))
+                corrente.SitoWeb = entry.Text;
 
-            if (tipo.Equals(this.FindByName<Entry>("pagina_facabook_lbl")))
-                corrente.PaginaFacebook = tipo.Text;
+            if (entry.Equals(this.FindByName<Entry>("pagina_facabook_lbl")))
+                corrente.PaginaFacebook = entry.Text;
 
         }//TESTO MODIFICATO
 

@@ -82,7 +82,7 @@ namespace SelnoNix.Proprietario.Locali
                 // running when InizioEvento <= now < FineEvento, so an event ending exactly at now
                 // is excluded.
                 long DataNow = await FunzioniFirebase.getData();
-                List<OggettoEvento> Eventi = EventiLocale.FindAll(delegate (OggettoEvento item2) {return (item2.InizioEvento <= DataNow && item2.FineEvento > DataNow); });
+                List<OggettoEvento> Eventi = EventiLocale.FindAll(delegate (OggettoEvento evento) {return (evento.InizioEvento <= DataNow && evento.FineEvento > DataNow); });
 
                 if (Eventi.Count > 0)
                 {
@@ -113,33 +113,33 @@ namespace SelnoNix.Proprietario.Locali
         }
         private void generaListaOpzioni()
         {
-            List<InfoLista> no_selectable = new List<InfoLista>();
+            List<InfoLista> opzioni = new List<InfoLista>();
 
             // The two branches differ only in the last item: "Mostra" when hidden, "Nascondi" when
             // visible. Their keys must match the cases in listaParametri_ItemSelected.
             if (locale.Nascosto)
             {
-                no_selectable.Add(new InfoLista { Chiave = "Eventi", Parametro = EventiLocale.Count.ToString(), ColoreFont = SetterColori.ColorePrimario(locale) });
-                no_selectable.Add(new InfoLista { Chiave = "Posizione", Parametro = "", ColoreFont = SetterColori.ColorePrimario(locale) });
-                no_selectable.Add(new InfoLista { Chiave = "Dipendenti", Parametro = "", ColoreFont = SetterColori.ColorePrimario(locale) });
-                no_selectable.Add(new InfoLista { Chiave = "Statistiche", Parametro = "", ColoreFont = SetterColori.ColorePrimario(locale) });
-                no_selectable.Add(new InfoLista { Chiave = "Email", Parametro = "", ColoreFont = SetterColori.ColorePrimario(locale) });
-                no_selectable.Add(new InfoLista { Chiave = "Mostra", Parametro = "", ColoreFont = SetterColori.ColorePrimario(locale) });
+                opzioni.Add(new InfoLista { Chiave = "Eventi", Parametro = EventiLocale.Count.ToString(), ColoreFont = SetterColori.ColorePrimario(locale) });
+                opzioni.Add(new InfoLista { Chiave = "Posizione", Parametro = "", ColoreFont = SetterColori.ColorePrimario(locale) });
+                opzioni.Add(new InfoLista { Chiave = "Dipendenti", Parametro = "", ColoreFont = SetterColori.ColorePrimario(locale) });
+                opzioni.Add(new InfoLista { Chiave = "Statistiche", Parametro = "", ColoreFont = SetterColori.ColorePrimario(locale) });
+                opzioni.Add(new InfoLista { Chiave = "Email", Parametro = "", ColoreFont = SetterColori.ColorePrimario(locale) });
+                opzioni.Add(new InfoLista { Chiave = "Mostra", Parametro = "", ColoreFont = SetterColori.ColorePrimario(locale) });
             }
             else
             {
-                no_selectable.Add(new InfoLista { Chiave = "Eventi", Parametro = EventiLocale.Count.ToString(), ColoreFont = SetterColori.ColorePrimario(locale) });
-                no_selectable.Add(new InfoLista { Chiave = "Posizione", Parametro = "", ColoreFont = SetterColori.ColorePrimario(locale) });
-                no_selectable.Add(new InfoLista { Chiave = "Dipendenti", Parametro = "", ColoreFont = SetterColori.ColorePrimario(locale) });
-                no_selectable.Add(new InfoLista { Chiave = "Statistiche", Parametro = "", ColoreFont = SetterColori.ColorePrimario(locale) });
-                no_selectable.Add(new InfoLista { Chiave = "Email", Parametro = "", ColoreFont = SetterColori.ColorePrimario(locale) });
-                no_selectable.Add(new InfoLista { Chiave = "Nascondi", Parametro = "", ColoreFont = SetterColori.ColorePrimario(locale) });
+                opzioni.Add(new InfoLista { Chiave = "Eventi", Parametro = EventiLocale.Count.ToString(), ColoreFont = SetterColori.ColorePrimario(locale) });
+                opzioni.Add(new InfoLista { Chiave = "Posizione", Parametro = "", ColoreFont = SetterColori.ColorePrimario(locale) });
+                opzioni.Add(new InfoLista { Chiave = "Dipendenti", Parametro = "", ColoreFont = SetterColori.ColorePrimario(locale) });
+                opzioni.Add(new InfoLista { Chiave = "Statistiche", Parametro = "", ColoreFont = SetterColori.ColorePrimario(locale) });
+                opzioni.Add(new InfoLista { Chiave = "Email", Parametro = "", ColoreFont = SetterColori.ColorePrimario(locale) });
+                opzioni.Add(new InfoLista { Chiave = "Nascondi", Parametro = "", ColoreFont = SetterColori.ColorePrimario(locale) });
             }
 
-            listaParametri.ItemsSource = no_selectable;
+            listaParametri.ItemsSource = opzioni;
             // The list sits inside a ScrollView, so its height is set by hand at 40 per row, e.g.
             // 6 options give 240.
-            listaParametri.HeightRequest = no_selectable.Count * 40;
+            listaParametri.HeightRequest = opzioni.Count * 40;
         }
         async void Button_Clicked_EventoInCorso(object sender, EventArgs e)
         {
