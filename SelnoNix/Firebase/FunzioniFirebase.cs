@@ -75,25 +75,24 @@ namespace SelnoNix.Firebase
 			{
 				// Messaggi/ID is keyed by conversation. Each child maps message ids to JSON
 				// objects, and those keys become IDMessaggio.
-				foreach (var s in (await client.Child("Messaggi").Child(ID).OnceAsync<Dictionary<String, Object>>()).ToList())
+				foreach (var conversazione in (await client.Child("Messaggi").Child(ID).OnceAsync<Dictionary<String, Object>>()).ToList())
 				{
-					List<OggettoMessaggio> x = new List<OggettoMessaggio>();
-					Dictionary<String, Object> y = s.Object;
+					List<OggettoMessaggio> messaggi = new List<OggettoMessaggio>();
+					Dictionary<String, Object> contenuto = conversazione.Object;
 
-					foreach (String l in y.Keys)
+					foreach (String id_messaggio in contenuto.Keys)
 					{
-						JObject singolo = y[l] as JObject;
+						JObject singolo = contenuto[id_messaggio] as JObject;
 
 						OggettoMessaggio messaggio = new OggettoMessaggio();
-						messaggio.IDMessaggio = l;
+						messaggio.IDMessaggio = id_messaggio;
 						messaggio.Testo = singolo.GetValue("Testo").ToString();
 						messaggio.Mittente = singolo.GetValue("Mittente").ToString();
 						messaggio.Tipo = singolo.GetValue("Tipo").ToString();
 						// Data may be stored with a fractional part, so it is parsed as a Double
 						// and then truncated toward zero. For example, 1500000000000.7 becomes
 						// 1500000000000.
-						Double d = Double.Parse(singolo.GetValue("Data").ToString());
-						messaggio.Data = (long)d;
+						messaggio.Data = (long)Double.Parse(singolo.GetValue("Data").ToString());
 						// IDEvento, IDLocale and Immagine are optional, so each one is read only
 						// when present and otherwise left at its default.
 						if (singolo.GetValue("IDEvento") != null)
@@ -102,10 +101,10 @@ namespace SelnoNix.Firebase
 							messaggio.IDLocale = singolo.GetValue("IDLocale").ToString();
 						if (singolo.GetValue("Immagine") != null)
 							messaggio.indirizzo_contenuto = singolo.GetValue("Immagine").ToString();
-						x.Add(messaggio);
+						messaggi.Add(messaggio);
 
 					}
-					da_ritornare[s.Key] = x;
+					da_ritornare[conversazione.Key] = messaggi;
 				}
 			}
 			catch (Exception e)
@@ -335,9 +334,9 @@ namespace SelnoNix.Firebase
 
 		public static async Task<List<OggettoCollaboratore>> scaricaCollaboratori()
 		{
-			var s = await client.Child("Collaboratori").OnceAsync<OggettoCollaboratore>();
-			var s2 = new List<OggettoCollaboratore>();
-			List<OggettoCollaboratore> te = (from item in s
+			var elenco = await client.Child("Collaboratori").OnceAsync<OggettoCollaboratore>();
+			var da_ritornare = new List<OggettoCollaboratore>();
+			List<OggettoCollaboratore> collaboratori = (from item in elenco
 											 select new OggettoCollaboratore()
 											 {
 												 ID = item.Key,
@@ -346,9 +345,9 @@ namespace SelnoNix.Firebase
 												 ImmagineProfilo = item.Object.ImmagineProfilo,
 											 })
 				.ToList();
-			if (te != null)
-				s2 = te;
-			return s2;
+			if (collaboratori != null)
+				da_ritornare = collaboratori;
+			return da_ritornare;
 
 		}
 
@@ -396,9 +395,7 @@ namespace SelnoNix.Firebase
 		/// <param name="IDCollab">Identificativo collaboratore.</param>
 		public static async Task<List<OggettoLocale>> GetLocaliCollaboratore(String IDCollab)
 		{
-			var tutti_locali = new Dictionary<String, OggettoLocale>();
-
-			tutti_locali = await GetId2Locale();
+			var tutti_locali = await GetId2Locale();
 			var locali_correnti = new List<OggettoLocale>();
 
 			try
@@ -407,7 +404,6 @@ namespace SelnoNix.Firebase
 				// CollaboratoriLocali is keyed by venue id, and each child is keyed by
 				// collaborator id. Only the keys are read, and the values are ignored.
 				var locali_collab = await client.Child("CollaboratoriLocali").OnceAsync<Dictionary<String, String>>();
-				var elenco = locali_collab.ToList();
 				//per ogni collaboratore leggo la sua lista di locali
 				foreach (var item in locali_collab)
 				{
@@ -514,23 +510,23 @@ namespace SelnoNix.Firebase
 
 
 
-		public static async Task<String> caricaImmagine(String path, Stream s)
+		public static async Task<String> caricaImmagine(String path, Stream stream)
 		{
 
 
-			var op = new FirebaseStorageOptions
+			var opzioni = new FirebaseStorageOptions
 			{
 				AuthTokenAsyncFactory = () => FirebaseToken,
 				ThrowOnCancel = true
 			};
 
-			FirebaseStorage f = new FirebaseStorage(StoragePath, op);
+			FirebaseStorage storage = new FirebaseStorage(StoragePath, opzioni);
 			try
 			{
 				// On success the result is the download URL of the stored file.
-				return await f
+				return await storage
 	.Child(path)
-	.PutAsync(s);
+	.PutAsync(stream);
 
 
 			}
@@ -668,7 +664,6 @@ namespace SelnoNix.Firebase
 			if (elenco_pr == null || elenco_pr.Count == 0)
 				return new List<OggettoUtente>();
 			var locale_pr = await client.Child("Pr").OnceAsync<Dictionary<String, String>>();
-			var elenco = locale_pr.ToList();
 
 			foreach (var item in locale_pr)
 			{
@@ -699,9 +694,7 @@ namespace SelnoNix.Firebase
 		{
 			List<OggettoUtente> da_ritornare = new List<OggettoUtente>();
 			var tutti_pr = await scaricaPR();
-			var cipr = await client.Child("Pr").OnceAsync<Dictionary<String, String>>();
-			var elenco_pr = tutti_pr.ToList();
-			var locale_pr = cipr.ToList();
+			var locale_pr = await client.Child("Pr").OnceAsync<Dictionary<String, String>>();
 
 			foreach (var locale_esame in locale_pr)
 			{
@@ -732,7 +725,6 @@ namespace SelnoNix.Firebase
 		{
 			List<OggettoVenditePrEvento> da_ritornare = new List<OggettoVenditePrEvento>();
 			var eventi_pr = await client.Child("BigliettiVenduti").OnceAsync<Dictionary<String, Object>>();
-			var elenco = eventi_pr.ToList();
 			try
 			{
 
@@ -755,8 +747,8 @@ namespace SelnoNix.Firebase
 								// Each event entry must convert to a map of integers. A conversion
 								// failure ends the loop, and the results gathered so far are
 								// returned.
-								Dictionary<String, int> elenco2 = element.ToObject<Dictionary<String, int>>();
-								foreach (String tipo in elenco2.Keys)
+								Dictionary<String, int> venduti_per_tipo = element.ToObject<Dictionary<String, int>>();
+								foreach (String tipo in venduti_per_tipo.Keys)
 								{
 									OggettoVenditePrEvento singolo = new OggettoVenditePrEvento();
 									singolo.IDpr = pr.IDutente;
@@ -792,10 +784,9 @@ namespace SelnoNix.Firebase
 			// With no collaborators at all, the link table is not downloaded.
 			if (elenco_collab.Count == 0)
 				return new List<OggettoCollaboratore>();
-			var cc = await client.Child("CollaboratoriLocali").OnceAsync<Dictionary<String, String>>();
-			var elenco_collab_locale = cc.ToList();
+			var collab_locali = await client.Child("CollaboratoriLocali").OnceAsync<Dictionary<String, String>>();
 
-			foreach (var item in cc)
+			foreach (var item in collab_locali)
 			{
 				String key_locale = item.Key;
 				var d = item.Object;
@@ -832,10 +823,9 @@ namespace SelnoNix.Firebase
 			List<OggettoCollaboratore> da_ritornare = new List<OggettoCollaboratore>();
 
 			//scarico i ponti di contatto tra collaboratori e locali
-			var cipr = await client.Child("CollaboratoriLocali").OnceAsync<Dictionary<String, String>>();
-			var elenco_pr = cipr.ToList();
+			var collab_locali = await client.Child("CollaboratoriLocali").OnceAsync<Dictionary<String, String>>();
 			//i locali interessanti
-			foreach (var locale_esame in cipr)
+			foreach (var locale_esame in collab_locali)
 			{
 				//se è il locale corrente
 				if (input.Find(locale => locale.IDlocale.Equals(locale_esame.Key)) != null)

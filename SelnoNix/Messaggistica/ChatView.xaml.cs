@@ -293,9 +293,7 @@ namespace SelnoNix.Messaggistica
                 return;
             OggettoMessaggio MessaggioDaInviare = new OggettoMessaggio();
             MessaggioDaInviare.Tipo = "Testo";
-            string testo = "";
-            testo = TestoMessaggio.Text;
-            MessaggioDaInviare.Testo = testo;
+            MessaggioDaInviare.Testo = TestoMessaggio.Text;
             MessaggioDaInviare.Data = await FunzioniFirebase.getData();
             if (ProprietarioCorrente != null)
             {

@@ -266,10 +266,9 @@ namespace SelnoNix.Messaggistica
             if (corr_p == null)
             {
                 //Collaboratore
-                Dictionary<string, List<OggettoMessaggio>> d = new Dictionary<string, List<OggettoMessaggio>>();
                 // A collaborator's conversations are named only from the owner list, while an
                 // owner's come from the collaborators and fall back to the user map.
-                d = await FunzioniFirebase.scaricaMessaggi(corr_c.ID);
+                Dictionary<string, List<OggettoMessaggio>> d = await FunzioniFirebase.scaricaMessaggi(corr_c.ID);
 
                 if (d.Keys.Count != 0)
                 {
@@ -291,13 +290,11 @@ namespace SelnoNix.Messaggistica
                         }
                     }
                 }
-                d = null;
             }
             else
             {
                 //Proprietario
-                Dictionary<string, List<OggettoMessaggio>> d = new Dictionary<string, List<OggettoMessaggio>>();
-                d = await FunzioniFirebase.scaricaMessaggi(corr_p.ID);
+                Dictionary<string, List<OggettoMessaggio>> d = await FunzioniFirebase.scaricaMessaggi(corr_p.ID);
 
                 if (d.Keys.Count != 0)
                 {
@@ -326,7 +323,6 @@ namespace SelnoNix.Messaggistica
                         }
                     }
                 }
-                d = null;
             }
 
 

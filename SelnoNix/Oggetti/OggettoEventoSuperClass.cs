@@ -106,7 +106,6 @@ namespace SelnoNix.Oggetti
             Prezzo = evento.Prezzo;
             PrezzoTavolo = evento.PrezzoTavolo;
             Restrizioni = evento.Restrizioni;
-            Restrizioni = evento.Restrizioni;
             Saldato = evento.Saldato;
             Tipo = evento.Tipo;
         }
@@ -123,17 +122,14 @@ namespace SelnoNix.Oggetti
             }
             if (obj is OggettoEventoSuperClass)
             {
-                OggettoEventoSuperClass est = (obj as OggettoEventoSuperClass);
-                string new_loc = est.Locale;
-                string new_name = est.NomeEvento;
-                long new_inizio = est.InizioEvento;
+                OggettoEventoSuperClass evento = obj as OggettoEventoSuperClass;
                 // Locale has no default, so an instance whose Locale was never set matches only
                 // another without one.
-                if (String.Equals(Locale, new_loc))
+                if (String.Equals(Locale, evento.Locale))
                 {
                     // NomeEvento must be non-null on this side; the constructor gives it an empty
                     // string.
-                    if (NomeEvento.Equals(new_name) && InizioEvento == new_inizio)
+                    if (NomeEvento.Equals(evento.NomeEvento) && InizioEvento == evento.InizioEvento)
                     {
                         return true;
                     }

@@ -29,7 +29,6 @@ namespace SelnoNix.Popup
 
         async void Button_Clicked(object sender, EventArgs e)
         {
-            var current = Navigation.NavigationStack;
             // Close this popup before showing the loading indicator, so the indicator is the only
             // popup on the stack and the final PopPopupAsync removes it rather than this page.
             await Navigation.PopPopupAsync();

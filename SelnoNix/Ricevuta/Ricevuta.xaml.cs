@@ -77,7 +77,6 @@ namespace SelnoNix.Ricevuta
                 IconaTop.Source = eventoCorrente.iconaTop;
             }
           
-            ImmagineCopertinaLocale.Source = eventoCorrente.ImmagineCopertina;
             GiornoInizioEvento.Text = eventoCorrente.DataInizioEvento.ToString("dd");
             // Month abbreviations may end with a dot in some cultures; it is turned into a space
             // and trimmed away.
@@ -102,9 +101,9 @@ namespace SelnoNix.Ricevuta
             try
             {
 
-                Dictionary<string, double> lista = await FunzioniFirebase.GetTassiCambio();
+                Dictionary<string, double> tassi = await FunzioniFirebase.GetTassiCambio();
                       
-                List<InfoRicevuta> infoRicevuta = UtilityRicevute.generaVociRicevuta(eventoCorrente,lista);
+                List<InfoRicevuta> infoRicevuta = UtilityRicevute.generaVociRicevuta(eventoCorrente,tassi);
                 // The ListView sits inside a ScrollView, so its height is set by hand to 40 per
                 // item; with 3 items the list asks for 120.
                 listaParametri.HeightRequest = (infoRicevuta.Count * 40);

@@ -153,7 +153,7 @@ namespace SelnoNix.Scanner
                     this.scanPage.IsScanning = false;
                     Device.BeginInvokeOnMainThread(async () =>
                      {                         
-                         string[] risultato = result.Text.Split(new[] { ' ', ' ' });
+                         string[] risultato = result.Text.Split(' ');
                          try
                          {
                              this.scanPage.PauseAnalysis();

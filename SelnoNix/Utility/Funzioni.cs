@@ -326,9 +326,7 @@ namespace SelnoNix.Utility
         /// </summary>
         private static int compressioneDaStream(MediaFile input)
         {
-            VisualElement temp = (VisualElement)immagineDaStream(input);
-            var height = temp.Height;
-            double width = temp.Width;
+            double width = immagineDaStream(input).Width;
             if (width >= 3500)
                 return 1;
             else if (width > 2000 && width <= 3500)

@@ -38,8 +38,7 @@ namespace SelnoNix.Messaggistica.Celle
                 {
                     // PushAsync needs this view to sit inside a NavigationPage; without one, the
                     // tap cannot open the page.
-                    var open = Navigation;
-                    await open.PushAsync(new ContentPage()
+                    await Navigation.PushAsync(new ContentPage()
                     {
                         Content = new FFImageLoading.Forms.CachedImage()
                         {

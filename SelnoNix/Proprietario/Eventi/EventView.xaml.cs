@@ -156,9 +156,6 @@ namespace SelnoNix.Proprietario.Eventi
             }
 
             //divido in lista degli eventi passati e in quella degli eventi di programma:
-            eventi_passati = new List<OggettoEvento>();
-            eventi_in_programma = new List<OggettoEvento>();
-            
             eventi_in_programma =lista_eventi_tutti.Where(item => item.FineEvento >= DataNow).ToList();
             eventi_passati = lista_eventi_tutti.Where(item => item.FineEvento < DataNow).ToList();
 
@@ -229,16 +226,15 @@ namespace SelnoNix.Proprietario.Eventi
             OggettoEvento myitem = e.SelectedItem as OggettoEvento;
             if (myitem != null)
             {
-                OggettoLocale OL = null;
-                OL = Funzioni.localeDaID(myitem.Locale, locali_proprietario);
+                OggettoLocale locale = Funzioni.localeDaID(myitem.Locale, locali_proprietario);
 
                 // Events whose venue cannot be resolved cannot be opened. The row is deselected
                 // before the return, so tapping it again shows the alert again.
-                if (OL != null)
+                if (locale != null)
                 {
-                    NavigationPage Np = new NavigationPage(new PaginaEvento(myitem, OL))
+                    NavigationPage Np = new NavigationPage(new PaginaEvento(myitem, locale))
                     {
-                        BarBackgroundColor = SetterColori.ColorePrimario(OL),
+                        BarBackgroundColor = SetterColori.ColorePrimario(locale),
                         BarTextColor = Color.White,
                     };
                     NavigationPage.SetHasNavigationBar(Np, false);

@@ -57,13 +57,12 @@ namespace SelnoNix.Proprietario.Eventi
         {
             try
             {
-                List<Oggetti.OggettoUtente> tmp = new List<Oggetti.OggettoUtente>();
-                tmp = await Firebase.FunzioniFirebase.GetUtentiTavoliEvento(IDEvento);
+                List<Oggetti.OggettoUtente> partecipanti = await Firebase.FunzioniFirebase.GetUtentiTavoliEvento(IDEvento);
                 // An empty result keeps the background, and still replaces the rows so that a
                 // refresh that returns nothing leaves none on screen.
-                if (tmp.Count != 0)
+                if (partecipanti.Count != 0)
                     listaPartecipanti.BackgroundColor = Color.White;
-                listaPartecipanti.ItemsSource = tmp;
+                listaPartecipanti.ItemsSource = partecipanti;
             }
             catch (Exception)
             {
@@ -75,11 +74,10 @@ namespace SelnoNix.Proprietario.Eventi
         {
             try
             {
-                List<Oggetti.OggettoUtente> tmp = new List<Oggetti.OggettoUtente>();
-                tmp = await Firebase.FunzioniFirebase.GetPrevenditaEvento(IDEvento);
-                if (tmp.Count != 0)
+                List<Oggetti.OggettoUtente> partecipanti = await Firebase.FunzioniFirebase.GetPrevenditaEvento(IDEvento);
+                if (partecipanti.Count != 0)
                     listaPartecipanti.BackgroundColor = Color.White;
-                listaPartecipanti.ItemsSource = tmp;
+                listaPartecipanti.ItemsSource = partecipanti;
             }
             catch (Exception)
             {
@@ -91,11 +89,10 @@ namespace SelnoNix.Proprietario.Eventi
         {
             try
             {
-                List<Oggetti.OggettoUtente> tmp = new List<Oggetti.OggettoUtente>();
-                tmp = await Firebase.FunzioniFirebase.GetListaEvento(IDEvento);
-                if (tmp.Count != 0)
+                List<Oggetti.OggettoUtente> partecipanti = await Firebase.FunzioniFirebase.GetListaEvento(IDEvento);
+                if (partecipanti.Count != 0)
                     listaPartecipanti.BackgroundColor = Color.White;
-                listaPartecipanti.ItemsSource = tmp;
+                listaPartecipanti.ItemsSource = partecipanti;
             }
             catch (Exception)
             {

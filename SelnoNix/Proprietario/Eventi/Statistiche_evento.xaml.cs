@@ -181,60 +181,55 @@ namespace SelnoNix.Proprietario.Eventi
             switch (cosa)
             {
                 case "Lista":
-                    double lista_venduta = corrente.nLista;
                     listEntries = new Entry[] {
-                        new Entry((float)lista_venduta) {
+                        new Entry(corrente.nLista) {
                             Label="Lista",ValueLabel=corrente.nLista.ToString(),
                             Color=SKColor.Parse("#0066FF") },
-                        new Entry((float)(corrente.nPrevendita + corrente.nHangover + corrente.nLista + corrente.nTavoli + corrente.nTavoliPrenotati))
+                        new Entry(corrente.nPrevendita + corrente.nHangover + corrente.nLista + corrente.nTavoli + corrente.nTavoliPrenotati)
                         {
                             Label="Totale",
                             Color=SKColor.Parse("#9A9A9A"),ValueLabel=(corrente.nPrevendita + corrente.nHangover + corrente.nLista + corrente.nTavoli + corrente.nTavoliPrenotati).ToString()
                         }};
                     break;
                 case "Prevendita":
-                    double prevendite_vendute = corrente.nPrevendita;
                     listEntries = new Entry[] {
-                        new Entry((float)prevendite_vendute) {
+                        new Entry(corrente.nPrevendita) {
                             Label="Prevendita",ValueLabel=corrente.nPrevendita.ToString(),
                         Color = SKColor.Parse("#92A969") },
-                        new Entry((float)(corrente.NumeroPrevendite-(corrente.nPrevendita+corrente.nHangover)))
+                        new Entry(corrente.NumeroPrevendite-(corrente.nPrevendita+corrente.nHangover))
                         {
                             Label="Non venduti",
                             Color=SKColor.Parse("#9A9A9A"),ValueLabel=(corrente.NumeroPrevendite-(corrente.nPrevendita+corrente.nHangover)).ToString()
                         }};
                     break;
                 case "Punti Hangover":
-                    double prevendite_hangover_vendute = corrente.nHangover;
                     listEntries = new Entry[] {
-                        new Entry((float)prevendite_hangover_vendute) {
+                        new Entry(corrente.nHangover) {
                             Label="Punti Hangover",ValueLabel=corrente.nHangover.ToString(),
                             Color = SKColor.Parse("#FF7F00") },
-                        new Entry((float)(corrente.NumeroPrevendite-(corrente.nPrevendita+corrente.nHangover)))
+                        new Entry(corrente.NumeroPrevendite-(corrente.nPrevendita+corrente.nHangover))
                         {
                             Label="Non venduti",
                             Color=SKColor.Parse("#9A9A9A"),ValueLabel=(corrente.NumeroPrevendite-(corrente.nPrevendita+corrente.nHangover)).ToString()
                         }};
                     break;
                 case "Tavoli":
-                    double tavoli_venduti = corrente.nTavoli;
                     listEntries = new Entry[] {
-                        new Entry((float)tavoli_venduti) {
+                        new Entry(corrente.nTavoli) {
                             Label="Tavoli",ValueLabel=corrente.nTavoli.ToString(),
                             Color = SKColor.Parse("#D1B843")},
-                        new Entry((float)(corrente.NumeroTavoli-(corrente.nTavoli+corrente.nTavoliPrenotati)))
+                        new Entry(corrente.NumeroTavoli-(corrente.nTavoli+corrente.nTavoliPrenotati))
                         {
                             Label="Non venduti",
                             Color=SKColor.Parse("#9A9A9A"),ValueLabel=(corrente.NumeroTavoli-(corrente.nTavoli+corrente.nTavoliPrenotati)).ToString()
                         }};
                     break;
                 case "Tavoli Prenotati":
-                    double tavoli_prenotati_venduti = corrente.nTavoliPrenotati;
                     listEntries = new Entry[] {
-                        new Entry((float)tavoli_prenotati_venduti) {
+                        new Entry(corrente.nTavoliPrenotati) {
                             Label="Tavoli Prenotati",ValueLabel=corrente.nTavoliPrenotati.ToString(),
                         Color = SKColor.Parse("#A89333") },
-                        new Entry((float)(corrente.NumeroTavoli-(corrente.nTavoli+corrente.nTavoliPrenotati)))
+                        new Entry(corrente.NumeroTavoli-(corrente.nTavoli+corrente.nTavoliPrenotati))
                         {
                             Label="Non venduti",
                             Color=SKColor.Parse("#9A9A9A"),ValueLabel=(corrente.NumeroTavoli-(corrente.nTavoli+corrente.nTavoliPrenotati)).ToString()

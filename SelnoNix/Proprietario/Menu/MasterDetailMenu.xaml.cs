@@ -93,12 +93,11 @@ namespace SelnoNix.Proprietario.Menu
                 }
                 else if (nav.CurrentPage.GetType().Name.Equals("EventView"))
                 {
-                    bool act = false;
                     // The dialog is awaited on the main thread while true is returned at once, so
                     // the system never handles this back press itself; exiting happens only
                     // through the ExitApp service, and if no service is registered nothing happens.
                     Device.BeginInvokeOnMainThread(async () => {
-                        if (act = await DisplayAlert("Sei sicuro di voler uscire da SelnoNix?", "", "Si", "Indietro"))
+                        if (await DisplayAlert("Sei sicuro di voler uscire da SelnoNix?", "", "Si", "Indietro"))
                         {
                             ExitApp service = DependencyService.Get<ExitApp>();
                             if (service != null)
@@ -214,9 +213,8 @@ namespace SelnoNix.Proprietario.Menu
                 // A loading popup is pushed for each missing list, so two may be open;
                 // PopAllPopupAsync below closes all of them.
                 var result = await FunzioniFirebase.getLocaliProprietario(Proprietario.ID);
-                var result2 = result.Values.ToList();
-                locali_proprietario = result2;
-                Funzioni.salvaOggettoMemoria(Funzioni.LOCALI_PROPRIETARIO, result2);
+                locali_proprietario = result.Values.ToList();
+                Funzioni.salvaOggettoMemoria(Funzioni.LOCALI_PROPRIETARIO, locali_proprietario);
             }
             if (Funzioni.isInMemoria(Funzioni.EVENTI_PROPRIETARIO))
             {
@@ -225,9 +223,8 @@ namespace SelnoNix.Proprietario.Menu
             else
             {
                 await Navigation.PushPopupAsync(new Loading_indicator());
-                List<OggettoEvento> risultato_query = await FunzioniFirebase.eventidaLocali(locali_proprietario);
-                eventi_in_programma = risultato_query;
-                Funzioni.salvaOggettoMemoria(Funzioni.EVENTI_PROPRIETARIO, risultato_query);
+                eventi_in_programma = await FunzioniFirebase.eventidaLocali(locali_proprietario);
+                Funzioni.salvaOggettoMemoria(Funzioni.EVENTI_PROPRIETARIO, eventi_in_programma);
             }
             // The cut uses the server's time rather than the device clock; an event ending exactly
             // at that value is kept.

@@ -160,8 +160,7 @@ namespace SelnoNix.Proprietario.Menu
                 // Clears the badge on the "Messaggi" entry, with the same index-4 rule as the
                 // handler. Runs on the main thread because the list is rebound.
                 listaMenu[4].NuovaNotifica = false;
-                var masterPageItems = listaMenu;
-                listView.ItemsSource = masterPageItems;
+                listView.ItemsSource = listaMenu;
 
              });
             }

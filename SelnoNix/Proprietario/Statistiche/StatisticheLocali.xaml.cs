@@ -345,8 +345,6 @@ namespace SelnoNix.Proprietario.Statistiche
                 // Shows the lifetime total computed in bigliettiVendutiPr, while
                 // mostraBigliettiVenduti shows only the current month.
                 venduti_totali.Text = "Biglietti venduti totali: " + pr.venduti.ToString();
-
-                mostraBigliettiVenduti(pr);
             }
         }
         #endregion
