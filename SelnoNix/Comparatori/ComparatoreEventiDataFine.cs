@@ -13,10 +13,9 @@ namespace SelnoNix.Comparatori
         /// </summary>
         public int Compare(OggettoEvento x, OggettoEvento y)
         {
-            int value = 0;
             // The cast truncates to int, so end-time gaps beyond the int range wrap and can flip
             // the order.
-            value = (int)(y.FineEvento - x.FineEvento);
+            int value = (int)(y.FineEvento - x.FineEvento);
             if (value == 0)
             {
                 value = y.NomeEvento.CompareTo(x.NomeEvento);

@@ -31,7 +31,7 @@ namespace SelnoNix.Popup
 			// Year difference, lowered by one if this year's birthday has not arrived yet. For
 			// example, someone born in March 2000 and checked in January 2024 gets 24, then 23.
 			int age = Now.Year - nascita.Year;
-			if (Now < DateTimeConverter.UnixTimeStampToDateTime(Utente.DataDiNascita).AddYears(age))
+			if (Now < nascita.AddYears(age))
 				age--;
 			LabelEta.Text = age.ToString() + " anni";
 			LabelTipoBiglietto.Text = tipoBiglietto;

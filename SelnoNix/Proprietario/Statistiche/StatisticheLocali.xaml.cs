@@ -81,7 +81,7 @@ namespace SelnoNix.Proprietario.Statistiche
             }
             else
             {
-                eventi_del_locale = await FunzioniFirebase.eventidaLocale((corrente.IDlocale));
+                eventi_del_locale = await FunzioniFirebase.eventidaLocale(corrente.IDlocale);
 
             }
             await determinaPr();
