@@ -177,7 +177,7 @@ namespace SelnoNix.Firebase
 		/// <param name="IDProprietario">Identificativo proprietario.</param>
 		public static async Task<Dictionary<String, OggettoLocale>> getLocaliProprietario(String IDProprietario)
 		{
-			var l = (await client.Child("Locali").OnceAsync<OggettoLocale>()).Select(item => new OggettoLocale()
+			var locali = (await client.Child("Locali").OnceAsync<OggettoLocale>()).Select(item => new OggettoLocale()
 			{
 				Nome = item.Object.Nome,
 				Abilitato = item.Object.Abilitato,
@@ -202,13 +202,13 @@ namespace SelnoNix.Firebase
 			}).Where(locale => locale.Proprietario.Equals(IDProprietario))
 			.ToDictionary(oggetto => oggetto.IDlocale, oggetto => oggetto);
 
-			foreach (OggettoLocale locale in l.Values)
+			foreach (OggettoLocale locale in locali.Values)
 			{
 				// Colours are generated only for the owner's venues, after filtering, so venues
 				// returned by GetId2Locale never get them.
 				locale.generaColoriLocale();
 			}
-			return l;
+			return locali;
 		}
 		/// <summary>
 		/// Funzione che mi ritorna tutti gli utenti indicizzati per identificativo

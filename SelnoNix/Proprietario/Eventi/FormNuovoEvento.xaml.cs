@@ -492,9 +492,9 @@ namespace SelnoNix.Proprietario.Eventi
                 EventoCorrente.ImmagineCopertina = PathFoto;
             }
             //Pulisce il redudante dalle tabelle-liste
-            OggettoEventoSuperClass cl = new OggettoEventoSuperClass(EventoCorrente);
+            OggettoEventoSuperClass evento_da_caricare = new OggettoEventoSuperClass(EventoCorrente);
             //carica l'evento 
-            if (await FunzioniFirebase.caricaOggettoFirebase("Eventi/" + EventoCorrente.IDEvento, cl) == null)
+            if (await FunzioniFirebase.caricaOggettoFirebase("Eventi/" + EventoCorrente.IDEvento, evento_da_caricare) == null)
             {
                 // A null result from caricaOggettoFirebase means the save failed. The loading
                 // popup is closed on this path as well as on success.
