@@ -16,7 +16,7 @@ namespace SelnoNix
             // bar colours apply to every pushed page.
             MainPage = new NavigationPage (new MainPage())
             {
-                BarBackgroundColor = Color.FromHex("#FF7F00"),
+                BarBackgroundColor = (Color)Resources["ArancioHangover"],
                 BarTextColor = Color.White
             }; 
 

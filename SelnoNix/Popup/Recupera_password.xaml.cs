@@ -73,7 +73,7 @@ namespace SelnoNix.Popup
         void completaInterfaccia()
         {
             // On Android, controls grow from 30 to 40 high and fonts are set to 15 points.
-            if (Device.RuntimePlatform == "Android") {
+            if (Device.RuntimePlatform == Device.Android) {
                 btn_indietro.Font = Font.SystemFontOfSize (15, FontAttributes.Bold);
                 btn_send.Font = Font.SystemFontOfSize (15);
                 email_field.HeightRequest = 40;

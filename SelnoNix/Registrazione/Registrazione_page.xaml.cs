@@ -38,7 +38,7 @@ namespace SelnoNix.Registrazione
         private void inizializzaInterfaccia()
         {
             // On Android the button row is 40 instead of the 30 set in the XAML.
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 stack_btn.HeightRequest = 40;
             }

@@ -45,7 +45,7 @@ namespace SelnoNix.Registrazione
         {
             // Compensates on iOS for the XAML's negative bottom margins: buttons get 30 height
             // with 10 spacing, and StackBottoni loses its bottom gap.
-            if(Device.RuntimePlatform == "iOS")
+            if(Device.RuntimePlatform == Device.iOS)
             {
                 btn_indietro.Margin = new Thickness(0, 10, 0, 10);
                 btn_accetta.Margin = new Thickness(0, 10, 0, 10);

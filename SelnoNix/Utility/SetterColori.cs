@@ -57,7 +57,7 @@ namespace SelnoNix.Utility
         /// </summary>
         public static String ImmagineBackground(OggettoLocale Locale)
         {
-            if (Xamarin.Forms.Device.RuntimePlatform.Equals("Android"))
+            if (Xamarin.Forms.Device.RuntimePlatform.Equals(Xamarin.Forms.Device.Android))
             {
                 switch (Locale.ColorePagina)
                 {
@@ -75,7 +75,7 @@ namespace SelnoNix.Utility
                         return "sfondo_arancio.png";
                 }
             }
-            else if (Xamarin.Forms.Device.RuntimePlatform.Equals("iOS"))
+            else if (Xamarin.Forms.Device.RuntimePlatform.Equals(Xamarin.Forms.Device.iOS))
             {
                 switch (Locale.ColorePagina)
                 {
@@ -105,7 +105,7 @@ namespace SelnoNix.Utility
         /// </summary>
         public static String FontSetter(OggettoLocale locale)
         {
-            if (Xamarin.Forms.Device.RuntimePlatform.Equals("iOS"))
+            if (Xamarin.Forms.Device.RuntimePlatform.Equals(Xamarin.Forms.Device.iOS))
             {
                 switch (locale.Font)
                 {
@@ -139,7 +139,7 @@ namespace SelnoNix.Utility
                         return Xamarin.Forms.Font.Default.FontFamily;
                 }
             }
-            else if (Xamarin.Forms.Device.RuntimePlatform.Equals("Android"))
+            else if (Xamarin.Forms.Device.RuntimePlatform.Equals(Xamarin.Forms.Device.Android))
             {
                 switch (locale.Font)
                 {

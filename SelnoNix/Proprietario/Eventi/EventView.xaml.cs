@@ -30,7 +30,7 @@ namespace SelnoNix.Proprietario.Eventi
 
             primaVisita = false;
 
-            if (Xamarin.Forms.Device.RuntimePlatform == "iOS")
+            if (Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.iOS)
             {
                 SegmentControl.HeightRequest = 40;
             }
@@ -70,7 +70,7 @@ namespace SelnoNix.Proprietario.Eventi
 
             primaVisita = false;
 
-            if (Xamarin.Forms.Device.RuntimePlatform == "iOS")
+            if (Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.iOS)
             {
                 SegmentControl.HeightRequest = 40;
             }

@@ -231,7 +231,7 @@ namespace SelnoNix.Proprietario.Gestione_Personale
         }
         private void settaIos()
         {
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 listaDipendenti.SeparatorVisibility = SeparatorVisibility.Default;
             }

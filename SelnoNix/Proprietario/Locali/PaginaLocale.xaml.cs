@@ -164,7 +164,7 @@ namespace SelnoNix.Proprietario.Locali
                     // Google Maps needs a dot as the decimal separator; under a locale with a
                     // decimal comma, 45,5 becomes 45.5. The other platforms search Apple Maps by
                     // the URL-encoded address instead.
-                    if (Device.RuntimePlatform == "Android")
+                    if (Device.RuntimePlatform == Device.Android)
                     {
                         Device.OpenUri(new Uri("http://maps.google.com/maps?q=" + locale.Latitudine.ToString().Replace(",", ".") + "," + locale.Longitudine.ToString().Replace(",", ".") + "(" + WebUtility.UrlEncode(locale.Nome) + ")&z=15"));
                     }

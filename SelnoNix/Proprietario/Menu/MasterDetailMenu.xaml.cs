@@ -49,7 +49,7 @@ namespace SelnoNix.Proprietario.Menu
             #endregion
             Detail = new NavigationPage(new EventView(UtenteProprietario))
             {
-                BarBackgroundColor = Color.FromHex("#FF7F00"),
+                BarBackgroundColor = (Color)Application.Current.Resources["ArancioHangover"],
                 BarTextColor = Color.White
             };
             // Tapping the master page image opens the profile, but only when an owner was given;
@@ -60,7 +60,7 @@ namespace SelnoNix.Proprietario.Menu
                 {
                     Detail = new NavigationPage(new Profilo(UtenteProprietario))
                     {
-                        BarBackgroundColor = Color.FromHex("#FF7F00"),
+                        BarBackgroundColor = (Color)Application.Current.Resources["ArancioHangover"],
                         BarTextColor = Color.White
                     };
                     IsPresented = false;
@@ -86,7 +86,7 @@ namespace SelnoNix.Proprietario.Menu
                 {
                     Detail = new NavigationPage(new EventView(Proprietario))
                     {
-                        BarBackgroundColor = Color.FromHex("#FF7F00"),
+                        BarBackgroundColor = (Color)Application.Current.Resources["ArancioHangover"],
                         BarTextColor = Color.White
                     };
                     return true;
@@ -128,28 +128,28 @@ namespace SelnoNix.Proprietario.Menu
                     case "Ricevute":
                         Detail = new NavigationPage(new ListaRicevuta(Proprietario))
                         {
-                            BarBackgroundColor = Color.FromHex("#FF7F00"),
+                            BarBackgroundColor = (Color)Application.Current.Resources["ArancioHangover"],
                             BarTextColor = Color.White
                         };
                         break;
                     case "Eventi":
                         Detail = new NavigationPage(new EventView(Proprietario))
                         {
-                            BarBackgroundColor = Color.FromHex("#FF7F00"),
+                            BarBackgroundColor = (Color)Application.Current.Resources["ArancioHangover"],
                             BarTextColor = Color.White
                         };
                         break;
                     case "Locali":
                         Detail = new NavigationPage(new LocaliView(Proprietario, 1))
                         {
-                            BarBackgroundColor = Color.FromHex("#FF7F00"),
+                            BarBackgroundColor = (Color)Application.Current.Resources["ArancioHangover"],
                             BarTextColor = Color.White
                         };
                         break;
                     case "Statistiche":
                         Detail = new NavigationPage(new LocaliView(Proprietario, 2))
                         {
-                            BarBackgroundColor = Color.FromHex("#FF7F00"),
+                            BarBackgroundColor = (Color)Application.Current.Resources["ArancioHangover"],
                             BarTextColor = Color.White
                         };
                         break;
@@ -157,7 +157,7 @@ namespace SelnoNix.Proprietario.Menu
                         OnSelectedItem();
                         Detail = new NavigationPage(new MessagesView(Proprietario))
                         {
-                            BarBackgroundColor = Color.FromHex("#FF7F00"),
+                            BarBackgroundColor = (Color)Application.Current.Resources["ArancioHangover"],
                             BarTextColor = Color.White
                         };
                         break;
